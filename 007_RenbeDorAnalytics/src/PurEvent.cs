@@ -1,0 +1,13 @@
+namespace RenbeDor.Analytics
+{
+    /// <summary>
+    /// Renaming a member changes the event name that is sent.
+    /// </summary>
+    public enum PurEvent
+    {
+        ProjectLoaded,
+        MigrationScriptUpdated,
+        ProgrammableObjectUpdated,
+        ProjectBuilt
+    }
+}
