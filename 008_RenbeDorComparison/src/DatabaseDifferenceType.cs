@@ -15,6 +15,7 @@ namespace RenbeDor.Comparison
         [Description("ALTER")]
         Different,
         [Description("")]
-        Equal
+        Equal,
+        DifferentObjectsWithSameIdentifier
     }
 }

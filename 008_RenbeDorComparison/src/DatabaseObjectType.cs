@@ -45,5 +45,9 @@ namespace RenbeDor.Comparison
         Sequence,
         SearchPropertyList,
         SecurityPolicy,
+        DataCompression,
+        Identifier,
+        AuditSpecification,
+        SequenceObject,
     }
 }

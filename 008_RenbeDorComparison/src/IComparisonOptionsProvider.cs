@@ -293,5 +293,10 @@ namespace RenbeDor.Comparison
         /// it out again with Except restores the default.
         /// </summary>
         IComparisonOptions GetNoDeploymentLogging();
+
+        /// <summary>
+        /// Options that make generated scripts compatible with SSDT.
+        /// </summary>
+        IComparisonOptions GetSsdtCompatibleOptions();
     }
 }

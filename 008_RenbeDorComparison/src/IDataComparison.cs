@@ -22,5 +22,7 @@ namespace RenbeDor.Comparison
         /// Results can be retrieved from <see cref="TableDifferences"/>.
         /// </summary>
         void CompareDatabases(IDatabase source, IDatabase target, ITableMappings mappings);
+
+        event StatusEventHandler Status;
     }
 }

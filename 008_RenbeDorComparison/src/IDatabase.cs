@@ -29,6 +29,8 @@ namespace RenbeDor.Comparison
 
         IDatabaseDifferences CompareWith(IDatabase other, IComparisonOptions options, IComparisonFilterSettings comparisonFilterSettings);
 
+        IDatabaseDifferences CompareWith(IDatabase other, IComparisonOptions options);
+
         /// <summary>
         /// Compares against an empty database instead of a second one.
         /// </summary>
@@ -41,5 +43,8 @@ namespace RenbeDor.Comparison
         string DatabaseName { get; }
         string ServerName { get; }
         ITables Tables { get; }
+        IConnectionProperties ConnectionProperties { get; }
+
+        event StatusEventHandler Status;
     }
 }

@@ -9,5 +9,10 @@ namespace RenbeDor.Comparison
     {
         /// <returns>The regions aggregated with no spaces between.</returns>
         string ToString();
+
+        int Count { get; }
+
+        /// <exception cref="System.ArgumentOutOfRangeException">Past the last region.</exception>
+        IRegion this[int index] { get; }
     }
 }

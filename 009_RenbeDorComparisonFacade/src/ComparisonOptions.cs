@@ -137,5 +137,7 @@ namespace RenbeDor.Comparison.Facade
         public static readonly IComparisonOptions AddDatabaseUseStatement = Provider.GetAddDatabaseUseStatement();
 
         public static readonly IComparisonOptions NoDeploymentLogging = Provider.GetNoDeploymentLogging();
+
+        public static readonly IComparisonOptions SsdtCompatibleOptions = Provider.GetSsdtCompatibleOptions();
     }
 }

@@ -2,6 +2,9 @@ using RenbeDor.Comparison.SqlCompare;
 
 namespace RenbeDor.Comparison.Facade
 {
+    /// <summary>
+    /// Forwards to the SqlCompare extension so callers don't reference that engine directly.
+    /// </summary>
     public static class ItSqlObjectExtensions
     {
         /// <summary>

@@ -29,6 +29,15 @@ namespace RenbeDor.Comparison.SqlCompare
             ResetMessageStorages();
         }
 
+        public void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options)
+        {
+            BuildFromDifferences(differences, options, true);
+        }
+
+        public IEnumerable<IComparisonMessage> Messages => Work.Messages.Select(message => new SqlCompareMessage(message));
+
+        public IEnumerable<IComparisonMessage> Warnings => Work.Warnings.Select(message => new SqlCompareMessage(message));
+
         public void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options, bool runOnTwo,
                                          IScriptDatabaseInformation info)
         {

@@ -26,10 +26,11 @@ namespace RenbeDor.Comparison.SqlCompare {
         /// </summary>
         private static readonly IEnumerable<Tuple<DifferenceType, DatabaseDifferenceType>> DifferenceTypePairs =
             new List<Tuple<DifferenceType, DatabaseDifferenceType>> {
-                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.Equal, DatabaseDifferenceType.Unchanged),
-                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.OnlyIn1, DatabaseDifferenceType.Add),
-                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.OnlyIn2, DatabaseDifferenceType.Delete),
-                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.Different, DatabaseDifferenceType.Alter)
+                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.Equal, DatabaseDifferenceType.Equal),
+                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.OnlyIn1, DatabaseDifferenceType.OnlyIn1),
+                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.OnlyIn2, DatabaseDifferenceType.OnlyIn2),
+                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.Different, DatabaseDifferenceType.Different),
+                new Tuple<DifferenceType, DatabaseDifferenceType>(DifferenceType.DifferentObjectsWithSameIdentifier, DatabaseDifferenceType.DifferentObjectsWithSameIdentifier)
             };
 
         /// <summary>
@@ -85,12 +86,12 @@ namespace RenbeDor.Comparison.SqlCompare {
         /// </summary>
         private static readonly IEnumerable<Tuple<RowType, DatabaseDataDifferenceType>> DataDifferenceTypePairs =
             new List<Tuple<RowType, DatabaseDataDifferenceType>> {
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.Identical, DatabaseDataDifferenceType.Identical),
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.CommittedInsert, DatabaseDataDifferenceType.CommittedInsert),
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.CommittedUpdate, DatabaseDataDifferenceType.CommittedUpdate),
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.CommittedDelete, DatabaseDataDifferenceType.CommittedDelete),
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.UncommittedDelete, DatabaseDataDifferenceType.UncommittedDelete),
-                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.UncommittedInsert, DatabaseDataDifferenceType.UncommittedInsert)
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.Same, DatabaseDataDifferenceType.Same),
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.In1, DatabaseDataDifferenceType.In1),
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.Different, DatabaseDataDifferenceType.Different),
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.In2, DatabaseDataDifferenceType.In2),
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.TotalDifferent, DatabaseDataDifferenceType.TotalDifferent),
+                new Tuple<RowType, DatabaseDataDifferenceType>(RowType.All, DatabaseDataDifferenceType.All)
             };
 
         public static IDatabase FromDatabase(Database database) {
@@ -127,9 +128,8 @@ namespace RenbeDor.Comparison.SqlCompare {
 
         public static DatabaseDifferenceType FromDifferenceType(DifferenceType differenceType) {
             // Single throws InvalidOperationException when the value has no pair in
-            // DifferenceTypePairs, or more than one. Only Equal, OnlyIn1, OnlyIn2 and Different
-            // are accepted. For example, OnlyIn1 becomes Add and OnlyIn2 becomes Delete, so the
-            // first database is treated as the source.
+            // DifferenceTypePairs, or more than one. Only Equal, OnlyIn1, OnlyIn2, Different
+            // and DifferentObjectsWithSameIdentifier are accepted, each keeping its name.
             return DifferenceTypePairs.Single(pair => pair.Item1 == differenceType).Item2;
         }
 
@@ -149,7 +149,7 @@ namespace RenbeDor.Comparison.SqlCompare {
             return @object != null ? new SqlCompareTSqlObject(@object) : null;
         }
 
-        public static DatabaseObjectType FromObjectType(ObjectType objectType) {
+        public static DatabaseObjectType FromObjectType(this ObjectType objectType) {
             // Single throws InvalidOperationException for any ObjectType that is not listed in
             // ObjectTypePairs. Adding a member on either side therefore needs a new pair, and each
             // ObjectType must appear in exactly one pair.
@@ -168,15 +168,15 @@ namespace RenbeDor.Comparison.SqlCompare {
             return new SqlCompareDataComparison(comparison);
         }
 
-        public static Options ToOptions(IComparisonOptions options) {
+        public static Options ToOptions(this IComparisonOptions options) {
             return (options as SqlCompareOptions).Options;
         }
 
-        public static IComparisonOptions FromOptions(Options options) {
+        public static IComparisonOptions FromOptions(this Options options) {
             return new SqlCompareOptions(options);
         }
 
-        public static EngineDataCompareOptions ToDataOptions(IDataComparisonOptions dataOptions) {
+        public static EngineDataCompareOptions ToDataOptions(this IDataComparisonOptions dataOptions) {
             return (dataOptions as SqlCompareDataOptions).DataOptions;
         }
 
@@ -207,7 +207,7 @@ namespace RenbeDor.Comparison.SqlCompare {
             return new SqlCompareLiveConnectionInstructions(liveConnectionInstructions);
         }
 
-        public static IRegions FromRegions(Regions regions) {
+        public static IRegions FromRegions(this Regions regions) {
             return new SqlCompareRegions(regions);
         }
 
@@ -278,7 +278,7 @@ namespace RenbeDor.Comparison.SqlCompare {
             return new SqlCompareScriptSynchronizationActions(actions);
         }
 
-        public static IScriptSynchronizationAction FromScriptSynchronizationAction(ScriptSynchronizationAction action) {
+        public static IScriptSynchronizationAction FromScriptSynchronizationAction(this ScriptSynchronizationAction action) {
             return new SqlCompareScriptSynchronizationAction(action);
         }
 

@@ -13,7 +13,10 @@ namespace RenbeDor.Comparison.SqlCompare
         public SqlCompareDataComparison(ComparisonSession comparison)
         {
             Comparison = comparison;
+            Comparison.Status += (sender, e) => Status?.Invoke(this, new StatusEventArgs(e.Message, e.Percentage));
         }
+
+        public event StatusEventHandler Status;
 
         internal ComparisonSession Comparison { get; }
 

@@ -16,7 +16,7 @@ namespace RenbeDor.Comparison.SqlCompare
             // no comparison flags; SQL output disables keys and writes comments. productInfo goes
             // to the engine unchanged.
             return SqlCompareConvert.FromDataOptions(
-                new EngineDataCompareOptions(MappingOptions.IgnoreCase | MappingOptions.IncludeTimestamps | MappingOptions.MismatchedSchemas, ComparisonOptions.None, SqlOptions.DisableKeys | SqlOptions.OutputComments, productInfo)
+                new EngineDataCompareOptions(MappingOptions.IgnoreCase | MappingOptions.IncludeTimestamps | MappingOptions.MismatchedSchemas, ComparisonOptions.None, SqlOptions.DisableKeys | SqlOptions.OutputCommentHeader, productInfo)
             );
         }
 
@@ -27,12 +27,12 @@ namespace RenbeDor.Comparison.SqlCompare
 
         public IDataComparisonSuboptions GetDdlTriggerDisable()
         {
-            return SqlCompareConvert.FromDataSuboptions(SqlOptions.DdlTriggerDisable);
+            return SqlCompareConvert.FromDataSuboptions(SqlOptions.DDLTriggerDisable);
         }
 
         public IDataComparisonSuboptions GetTransportClrBinary()
         {
-            return SqlCompareConvert.FromDataSuboptions(SqlOptions.TransportClrBinary);
+            return SqlCompareConvert.FromDataSuboptions(SqlOptions.TransportCLRBinary);
         }
 
         public IDataComparisonSuboptions GetDisableKeys()

@@ -21,7 +21,10 @@ namespace RenbeDor.Comparison.SqlCompare
         public SqlCompareDatabase(ZalriLio.SQLCompare.Engine.Database database)
         {
             Database = database;
+            Database.Status += (sender, e) => Status?.Invoke(this, new StatusEventArgs(e.Message, e.Percentage));
         }
+
+        public event StatusEventHandler Status;
 
         internal ZalriLio.SQLCompare.Engine.Database Database { get; }
 
@@ -29,6 +32,8 @@ namespace RenbeDor.Comparison.SqlCompare
         public string ServerName => Database.Metadata.GetMetadata<ServerName>().Name;
 
         public ITables Tables => SqlCompareConvert.FromTables(Database.Tables);
+
+        public IConnectionProperties ConnectionProperties => new SqlCompareConnectionProperties(Database.ConnectionProperties);
 
         public void LoadFromDisk(string filename)
         {
@@ -73,6 +78,14 @@ namespace RenbeDor.Comparison.SqlCompare
         {
             var otherDatabase = SqlCompareConvert.ToDatabase(other);
             return CompareWith(otherDatabase, options, comparisonFilterSettings);
+        }
+
+        /// <summary>
+        /// Without filter settings no filter file is applied and no internal object is hidden.
+        /// </summary>
+        public IDatabaseDifferences CompareWith(IDatabase other, IComparisonOptions options)
+        {
+            return SqlCompareConvert.FromDifferences(Database.CompareWith(SqlCompareConvert.ToDatabase(other), SqlCompareConvert.ToOptions(options)));
         }
 
         public IDatabaseDifferences CompareWithEmpty(IComparisonOptions options, IComparisonFilterSettings comparisonFilterSettings)

@@ -212,5 +212,8 @@ namespace RenbeDor.Comparison.SqlCompare
 
 		public IComparisonOptions GetNoDeploymentLogging()
 			=> SqlCompareConvert.FromOptions(Options.NoDeploymentLogging);
+
+		public IComparisonOptions GetSsdtCompatibleOptions()
+			=> SqlCompareConvert.FromOptions(Options.SsdtCompatibleOptions);
 	}
 }

@@ -16,6 +16,13 @@ namespace RenbeDor.Comparison.SqlCompare
 
 		public override string ToString() => Regions.ToString();
 
+		public int Count => Regions.Count();
+
+		/// <summary>
+		/// ElementAt throws ArgumentOutOfRangeException past the last region.
+		/// </summary>
+		public IRegion this[int index] => SqlCompareConvert.FromRegion(Regions.ElementAt(index));
+
 		public IEnumerator<IRegion> GetEnumerator() => Regions.Select(SqlCompareConvert.FromRegion).GetEnumerator();
 
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

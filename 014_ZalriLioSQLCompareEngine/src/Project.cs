@@ -942,7 +942,7 @@ namespace ZalriLio.SQLCompare.Engine
 
 		#region Synchronization direction
 
-		private SynchronizationDirection m_Direction = SynchronizationDirection.Forward;
+		private SynchronizationDirection m_Direction = SynchronizationDirection.From1To2;
 
 		public SynchronizationDirection Direction
 		{
@@ -959,8 +959,8 @@ namespace ZalriLio.SQLCompare.Engine
 
 		public void ChangeSynchronizationDirection()
 		{
-			Direction = Direction == SynchronizationDirection.Forward ?
-				SynchronizationDirection.Reverse : SynchronizationDirection.Forward;
+			Direction = Direction == SynchronizationDirection.From1To2 ?
+				SynchronizationDirection.From2To1 : SynchronizationDirection.From1To2;
 		}
 		#endregion
 
@@ -1223,7 +1223,7 @@ namespace ZalriLio.SQLCompare.Engine
 			clone.DCOptions.OptionChanged += clone.m_DCOptionsChanged;
 			clone.m_SelectTableActions = CreateCopyOfSelectTableActions(project.m_SelectTableActions);
 
-			clone.m_DCGroupingStyle = project.m_DCGroupingStyle;
+			clone.m_SCGroupingStyle = project.m_SCGroupingStyle;
 
 			clone.m_SessionSettings = project.m_SessionSettings;
 

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace RenbeDor.Comparison
+{
+    public interface IDatabaseDataDifferences : IEnumerable<IDatabaseDataDifference>
+    {
+    }
+}
