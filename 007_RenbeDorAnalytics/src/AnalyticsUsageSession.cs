@@ -36,6 +36,10 @@ namespace RenbeDor.Analytics
             fileReportingService.LogInformation("Started usage session");
         }
 
+        internal bool IsEnded => _cleanedUp;
+
+        public bool? IsPurEnabled => _usageSession.IsPurEnabled;
+
         public void ReportProductUsage(string eventType)
         {
             _usageSession.ReportProductUsage(eventType);

@@ -8,6 +8,7 @@ namespace RenbeDor.Analytics
     /// </summary>
     public interface IAnalyticsUsageSession : IDisposable
     {
+        bool? IsPurEnabled { get; }
         void ReportProductUsage(string eventType);
         void ReportFeatureUsage(string eventType, object payload);
         void ReportLicenceInfomation(IDictionary<string, object> identifiableLicenceInformation,

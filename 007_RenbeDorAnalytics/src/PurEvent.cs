@@ -8,6 +8,8 @@ namespace RenbeDor.Analytics
         ProjectLoaded,
         MigrationScriptUpdated,
         ProgrammableObjectUpdated,
-        ProjectBuilt
+        ProjectBuilt,
+        BuildStarted,
+        BuildRequested
     }
 }
