@@ -60,7 +60,7 @@ namespace RenbeDor
             // supplied settings instead of the constructor defaults.
             databaseProject.Settings = settings;
 
-            DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(databaseProject, fileFilter: fileFilter, fixMetadata: fixMetadata);
+            DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(databaseProject, fileFilter: fileFilter, fixMetaData: fixMetadata);
 
             return databaseProject;
         }

@@ -5,6 +5,7 @@ using RenbeDor.PendingChanges;
 using RenbeDor.Entities;
 using RenbeDor.Features;
 using RenbeDor.Comparison.Facade;
+using DefaultSqlCompareOptions = RenbeDor.Comparison.Facade.DefaultSqlCompareOptions;
 using System.Linq;
 using Microsoft.Build.Framework;
 

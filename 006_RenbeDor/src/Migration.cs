@@ -118,7 +118,7 @@ namespace RenbeDor
         {
             // Only a temp migration can be cancelled. The state is set to None before the delete,
             // so the migration counts as cancelled even if the file error is swallowed.
-            if (SaveState == MigrationSaveState.Temp)
+            if (SaveState == MigrationSaveState.Unsaved)
             {
                 try
                 {
@@ -141,7 +141,7 @@ namespace RenbeDor
         public void Save(DirectoryInfo targetDir = null)
         {
             // Only temp migrations can be saved, so a second Save throws.
-            if (SaveState != MigrationSaveState.Temp)
+            if (SaveState != MigrationSaveState.Unsaved)
             {
                 throw new Exception("Migration is already saved: " + MigrationFile.FullName);
             }
@@ -220,7 +220,7 @@ namespace RenbeDor
             get
             {
                 // Temp scripts and non-semver projects have no containing version.
-                if (this.SaveState == MigrationSaveState.Temp || !this.DeployOnceUseSemver)
+                if (this.SaveState == MigrationSaveState.Unsaved || !this.DeployOnceUseSemver)
                 {
                     // only want to check after migration has been saved
                     return null;

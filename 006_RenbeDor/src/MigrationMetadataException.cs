@@ -7,12 +7,17 @@ namespace RenbeDor
     public class MigrationMetadataException : Exception
     {
         /// <summary>
-        /// Set only by the message-and-inner constructor. It stays empty otherwise, including after
+        /// Set only by the message constructors. It stays empty otherwise, including after
         /// deserialization.
         /// </summary>
         public string FullMessage = String.Empty;
 
         public MigrationMetadataException()
+        {
+        }
+
+        public MigrationMetadataException(string message)
+            : this(message, null)
         {
         }
 

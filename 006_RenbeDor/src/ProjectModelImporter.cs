@@ -101,7 +101,7 @@ namespace RenbeDor
 				}
 
 				yield return migration.CreateMigrationLogInsertStatement(_databaseProject.Settings.MigrationLogSchemaName,
-					_databaseProject.Settings.MigrationLogTableName, _databaseProject.SqlDSP, _databaseProject.Settings.DeployOnceUseSemver);
+					_databaseProject.Settings.MigrationLogTableName, _databaseProject.SqlDSP, _databaseProject.Settings.DeployOnceUseSemver, true);
 			}
 		}
 

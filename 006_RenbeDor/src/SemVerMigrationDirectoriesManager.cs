@@ -56,7 +56,7 @@ namespace RenbeDor
         public SemVersion GetLastMigrationVersion()
         {
             return _databaseProject.Migrations.LastOrDefault(migr =>
-                migr.MigrationType == MigrationType.StateBased && migr.ContainingVersion != null)?.ContainingVersion;
+                migr.MigrationType == MigrationType.DeployOnce && migr.ContainingVersion != null)?.ContainingVersion;
         }
 
         /// <summary>

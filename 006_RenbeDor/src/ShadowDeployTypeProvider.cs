@@ -48,7 +48,7 @@ namespace RenbeDor
 
             // Without the migration log the applied state cannot be compared, so the database is
             // rebuilt.
-            if (!shadow.DoesMigrationTableExist(settings.MigrationLogSchemaName, settings.MigrationLogTableName, logDiffs: false))
+            if (!shadow.DoesMigrationTableExist(settings.MigrationLogSchemaName, settings.MigrationLogTableName, isView: false))
             {
                 Log.Debug($"{shadow.DatabaseName}: A full drop/build/deploy of the database will be required as the MigrationLog table doesn't exist and there are unapplied migrations. ProjectCount: {projectMigrationCount}");
                 return DeployType.DropAndRebuild;

@@ -37,7 +37,7 @@ namespace RenbeDor
         /// Skips the run once the build has logged an error, so later scripts never run on top of
         /// an earlier failure.
         /// </summary>
-        public static void ExecuteSqlCmdScriptIfNoErrors(IDatabaseProject databaseProject, IConnProperties targetDatabaseServer, FileInfo cmdFile, String additionalCmdArgs, TaskLoggingHelper logger, CancellationToken cancellationToken)
+        public static void ExecuteSqlCmdScriptIfNoErrors(IDatabaseProject databaseProject, IConnProperties targetDatabaseServer, FileInfo cmdFile, String additionalCmdArgs = "", TaskLoggingHelper logger = null, CancellationToken cancellationToken = default(CancellationToken))
         {
             if (logger != null && logger.HasLoggedErrors)
             {

@@ -15,7 +15,7 @@ namespace RenbeDor
             switch (sqlDsp)
             {
                 case SqlDSP.Sql90:
-                    return SqlVersion.Sql80;
+                    return SqlVersion.Sql90;
                 case SqlDSP.Sql100:
                     return SqlVersion.Sql100;
                 case SqlDSP.Sql110:

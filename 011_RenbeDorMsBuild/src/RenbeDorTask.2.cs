@@ -9,7 +9,6 @@ namespace RenbeDor.MsBuild
     using RenbeDor.Analytics;
     using RenbeDor.Licensing;
     using RenbeDor.Properties;
-    using RenbeDor.Repositories;
 
     /// <summary>
     /// Common base for the tasks. It holds the licence check, the logging helpers, optional

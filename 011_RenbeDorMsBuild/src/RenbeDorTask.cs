@@ -84,7 +84,13 @@ namespace RenbeDor.MsBuild
         {
             // The module is registered in each scope because it needs this task's logger; all
             // services are resolved before the worker thread starts.
-            using (var scope = _container.BeginLifetimeScope(builder => builder.RegisterModule(new MsBuildModule(_log))))
+            using (var scope = _container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterModule(new MsBuildModule(_log));
+                // The performers log through this task and read its project through its engine.
+                builder.RegisterInstance(Log);
+                builder.RegisterInstance(BuildEngine).ExternallyOwned();
+            }))
             {
                 Log4NetLoggerConfigurator.ConfigureLogging();
 

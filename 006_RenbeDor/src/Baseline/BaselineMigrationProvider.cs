@@ -75,7 +75,7 @@ namespace RenbeDor.Baseline
         /// <para>The specified <paramref name="migrations"/> parameter will not be modified.</para>
         /// </remarks>
         public static IList<Migration> GetBaselineMigrationList(List<Migration> migrations, IDatabaseProject databaseProject,
-            DeployType buildTypeRequired, Connections.IConnProperties targetConn, TaskLoggingHelper logger)
+            DeployType buildTypeRequired, Connections.IConnProperties targetConn, TaskLoggingHelper logger = null)
         {
             IList<Migration> result = new List<Migration>();
             // Only an existing-database baseline deploy with the check enabled does any work.
@@ -89,12 +89,14 @@ namespace RenbeDor.Baseline
                     // semver mode.
                     if (result.Count == 0)
                     {
+                        var notFoundError = string.Format("Could not find the specified Migration '{0}' to use as the baseline for this database",
+                                databaseProject.Settings.BaselineUpToMigrationId);
+                        if (logger == null) throw new Exception(notFoundError);
                         logger.LogError(
                             "", "", "", 
                             databaseProject.Settings.MSBuildProjectFullPath,
                             0, 0, 0, 0,
-                            string.Format("Could not find the specified Migration '{0}' to use as the baseline for this database",
-                                databaseProject.Settings.BaselineUpToMigrationId));
+                            notFoundError);
                     }
                 }
                 else

@@ -8,19 +8,13 @@ namespace RenbeDor.Connections
     public static class ConnectionPropertiesFactory
     {
         /// <summary>
-        /// Builds comparison connection properties from a project connection. A non-empty
-        /// databaseName replaces conn.DatabaseName; null or "" keeps the connection's own name.
+        /// Builds the comparison's live connection from a project connection. A non-empty
+        /// databaseName replaces the connection's own database; null or "" keeps it. The
+        /// connection string carries the server and the credentials.
         /// </summary>
-        public static IConnectionProperties CreateConnectionProperties(IConnProperties conn, string databaseName = null)
+        public static ILiveConnectionInstructions CreateConnectionProperties(IConnProperties conn, string databaseName = null)
         {
-            var databaseNameOverridden = !string.IsNullOrEmpty(databaseName) ? databaseName : conn.DatabaseName;
-            // A user name and password are passed only when integrated security is off; otherwise
-            // the overload without credentials is used.
-            if(!conn.IntegratedSecurity)
-            {
-                return ComparisonFactory.CreateConnectionProperties(conn.DatabaseServer, databaseNameOverridden, conn.UserName, conn.Password);
-            }
-            return ComparisonFactory.CreateConnectionProperties(conn.DatabaseServer, databaseNameOverridden);
+            return Comparison.Facade.ConnectionPropertiesFactory.CreateLiveConnectionInstructions(conn.ConnectionString, databaseName);
         }
     }
     public class SqlConnectionException : Exception

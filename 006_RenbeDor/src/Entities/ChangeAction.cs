@@ -20,6 +20,16 @@ namespace RenbeDor.Entities
 		ModifyInDatabase,
 		[Description("Delete from Database")]
 		DeleteFromDatabase,
+		[Description("Update in Project")]
+		UpdateInProject,
+		[Description("Deploy to Sandbox")]
+		DeployToSandbox,
+		[Description("Deploy to Shadow")]
+		DeployToShadow,
+		[Description("Remove from Sandbox")]
+		RemoveFromSandbox,
+		[Description("Remove from Shadow")]
+		RemoveFromShadow,
 		[Description("None")]
 		None
 	}

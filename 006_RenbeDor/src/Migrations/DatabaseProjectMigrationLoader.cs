@@ -65,9 +65,9 @@ namespace RenbeDor.Migrations
                 throw new AggregateException(deployOnceExceptions);
             }
 
-            // The bag has no order, so sorting by Index restores deploy order before any checks
-            // use First() or Last().
-            databaseProject.Migrations.AddRange(deployOnceMigrationsToAdd.OrderBy(migr => migr.Index));
+            // The bag has no order, so sorting by the position in the (filtered) file list restores
+            // deploy order before any checks use First() or Last(). Index is null when filtered.
+            databaseProject.Migrations.AddRange(deployOnceMigrationsToAdd.OrderBy(migr => deployOnceFilesListFiltered.IndexOf(migr.MigrationFile)));
             
             // Detect any errors in migrations filenames and folders.
             var deployOnceMigrations = databaseProject.Migrations.Where(x => x.MigrationType == MigrationType.DeployOnce).ToList();

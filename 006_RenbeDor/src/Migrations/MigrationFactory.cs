@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Build.Utilities;
-using RenbeDor.Core;
 using RenbeDor.Entities;
 
 namespace RenbeDor.Migrations

@@ -209,6 +209,17 @@ namespace RenbeDor.Migrations
             }
         }
 
+        /// <summary>
+        /// Fully loads (parses) the migration, e.g. one loaded as metadata only before. Without
+        /// loadRawScript the script text is not kept in RawSql. StyleCop checks are not run.
+        /// </summary>
+        public static void Load(Migration migration, SqlDSP sqlDsp, bool loadRawScript = true, TaskLoggingHelper logger = null, bool generateStyleCopChecks = false, int? index = null) {
+            Load(migration, false, false, logger, sqlDsp, false, false, index);
+            if (!loadRawScript) {
+                migration.RawSql = String.Empty;
+            }
+        }
+
         private static bool _tryGetTransactionHandlingMode(Migration migration, XmlElement documentElement, TaskLoggingHelper logger, out TransactionHandlingMode transactionHandling) {
             var transactionHandlingStr = documentElement.GetAttribute("TransactionHandling");
             // Enum.IsDefined matches names case-sensitively, so "auto" is rejected. An empty value

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenbeDor.Build.Logging;
 using RenbeDor.Connections;
 using RenbeDor.Entities;
 using System.Data.SqlClient;

@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using RenbeDor.Comparison;
-using RenbeDor.Deploy;
 
 namespace RenbeDor.PendingChanges
 {

@@ -45,10 +45,15 @@ namespace RenbeDor.PendingChanges
                 switch (Action)
                 {
                     case ChangeAction.AddToProject:
+                    case ChangeAction.UpdateInProject:
                         return ChangeAction.DeleteFromDatabase;
                     case ChangeAction.ModifyInProject:
+                    case ChangeAction.DeployToSandbox:
+                    case ChangeAction.DeployToShadow:
                         return ChangeAction.ModifyInDatabase;
                     case ChangeAction.DeleteFromProject:
+                    case ChangeAction.RemoveFromSandbox:
+                    case ChangeAction.RemoveFromShadow:
                         return ChangeAction.AddToDatabase;
                     case ChangeAction.AddToDatabase:
                         return ChangeAction.DeleteFromProject;
@@ -138,12 +143,17 @@ namespace RenbeDor.PendingChanges
             {
                 case ChangeAction.AddToProject:
                 case ChangeAction.AddToDatabase:
+                case ChangeAction.UpdateInProject:
                     return "CREATE";
                 case ChangeAction.ModifyInProject:
                 case ChangeAction.ModifyInDatabase:
+                case ChangeAction.DeployToSandbox:
+                case ChangeAction.DeployToShadow:
                     return "ALTER";
                 case ChangeAction.DeleteFromProject:
                 case ChangeAction.DeleteFromDatabase:
+                case ChangeAction.RemoveFromSandbox:
+                case ChangeAction.RemoveFromShadow:
                     return "DROP";
                 case ChangeAction.None:
                     return "";
@@ -163,10 +173,15 @@ namespace RenbeDor.PendingChanges
                 case ChangeAction.ModifyInProject:
                     return Properties.Resources.pencil.ToBitmap();
                 case ChangeAction.AddToDatabase:
+                case ChangeAction.UpdateInProject:
                     return Properties.Resources.plusimg;
                 case ChangeAction.DeleteFromDatabase:
+                case ChangeAction.RemoveFromSandbox:
+                case ChangeAction.RemoveFromShadow:
                     return Properties.Resources.cross.ToBitmap();
                 case ChangeAction.ModifyInDatabase:
+                case ChangeAction.DeployToSandbox:
+                case ChangeAction.DeployToShadow:
                     return Properties.Resources.pencil.ToBitmap();
                 case ChangeAction.None:
                     // None gets a blank 1×1 image rather than null, so the caller always receives

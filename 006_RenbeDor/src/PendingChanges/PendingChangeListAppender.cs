@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RenbeDor.Comparison;
-using RenbeDor.DifferenceArranging;
 using RenbeDor.Dependencies;
-using RenbeDor.DifferenceArranging.Items;
 using RenbeDor.Entities;
 using RenbeDor.Migrations;
 using RenbeDor.SqlCompare;
@@ -35,7 +33,7 @@ namespace RenbeDor.PendingChanges
             // Names are compared as "[schema].[object]" without regard to case. The view is
             // matched under the log schema name too.
             List<IDatabaseDifference> comparisonResults = differences
-                    .Where(o => o.Type != DatabaseDifferenceType.Equivalent)
+                    .Where(o => o.Type != DatabaseDifferenceType.Equal)
                     .Where(o => o.ObjectType != DatabaseObjectType.Table || !o.Name.Equals(string.Format("[{0}].[{1}]", migrationLogSchemaName, migrationLogTableName), StringComparison.InvariantCultureIgnoreCase))
                     .Where(o => o.ObjectType != DatabaseObjectType.View || !o.Name.Equals(string.Format("[{0}].[{1}]", migrationLogSchemaName, migrationLogViewName), StringComparison.InvariantCultureIgnoreCase))
                     .ToList();

@@ -25,7 +25,7 @@ namespace RenbeDor.PendingChanges
         
         public long RowCount
         {
-            get { return SyncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Ddt_Any); }
+            get { return SyncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.All); }
         }
 
         public long TableSize { get; set; }

@@ -31,7 +31,7 @@ namespace RenbeDor.PendingChanges
             pendingChange.ColumnListToInclude = columnListToInclude;
             pendingChange.TableSize = tableSize;
             // Any WontDelete row counts as possible data loss.
-            pendingChange.MayCauseDataLoss = syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.WontDelete) != 0;
+            pendingChange.MayCauseDataLoss = syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.In2) != 0;
             pendingChange.StructurePendingChange = structurePendingChange;
             pendingChange.Summary = ((pendingChange.MayCauseDataLoss) ? "WARNING: Data loss may result from this change.\r\n" : "") + summaryText;
             // With no differences, the entry has no action and cannot be selected.
@@ -45,9 +45,9 @@ namespace RenbeDor.PendingChanges
             {
                 // The change is imported into the project only when there are no WontDelete,
                 // Changed or WontInsert rows; otherwise it deploys to the database.
-                if (syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.WontDelete) == 0 &&
-                    syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Changed) == 0 &&
-                    syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.WontInsert) == 0)
+                if (syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.In2) == 0 &&
+                    syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Different) == 0 &&
+                    syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.In1) == 0)
                 {
                     pendingChange.Action = source == ChangeTarget.Sandbox ? ChangeAction.AddToProject : ChangeAction.UpdateInProject;
                 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using RenbeDor.Comparison;
-using RenbeDor.Deploy;
 using RenbeDor.Entities;
 
 namespace RenbeDor.PendingChanges
@@ -51,10 +50,10 @@ namespace RenbeDor.PendingChanges
                 {
                     IDatabaseDataDifferencesSummary summary = difference.PendingDataDifference.DifferencesSummary;
 
-                    int countInserted = summary.DifferenceCount(DatabaseDataDifferenceType.Inserted);
-                    int countUpdated = summary.DifferenceCount(DatabaseDataDifferenceType.Updated);
-                    int countDeleted = summary.DifferenceCount(DatabaseDataDifferenceType.Deleted);
-                    int countRemainsSame = summary.DifferenceCount(DatabaseDataDifferenceType.RemainingSame);
+                    int countInserted = summary.DifferenceCount(DatabaseDataDifferenceType.In1);
+                    int countUpdated = summary.DifferenceCount(DatabaseDataDifferenceType.Different);
+                    int countDeleted = summary.DifferenceCount(DatabaseDataDifferenceType.In2);
+                    int countRemainsSame = summary.DifferenceCount(DatabaseDataDifferenceType.Same);
 
                     // Zero counts are left out. For example, 3 inserted and 2 updated gives two
                     // lines, "inserted: 3" then "updated: 2". Trim removes the final line break.
@@ -114,7 +113,7 @@ namespace RenbeDor.PendingChanges
                          pendingChanges.FirstOrDefault(p => p.ObjectType == DatabaseObjectType.Table.ToString() && comparedObject.Name.Equals(p.SqlQualifiedObjectName, StringComparison.InvariantCultureIgnoreCase));
                     if (associatedPendingChange != null)
                     {
-                        var countRemainsSame = comparedObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.RemainingSame);
+                        var countRemainsSame = comparedObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Same);
                         var sb = new System.Text.StringBuilder();
                         sb.AppendLine(string.Format("Row count: {0}", countRemainsSame));
 

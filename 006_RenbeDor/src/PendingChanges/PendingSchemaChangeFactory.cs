@@ -45,26 +45,26 @@ namespace RenbeDor.PendingChanges
             pendingChange.Summary = ((pendingChange.MayCauseDataLoss) ? "WARNING: Data loss may result from this change.\r\n" : "") + summaryText;
             // Left imports into the project, Right removes from the compared database, and
             // Different deploys to it.
-            if (syncObject.Type == DatabaseDifferenceType.Equivalent)
+            if (syncObject.Type == DatabaseDifferenceType.Equal)
             {
                 pendingChange.Action = ChangeAction.None;
                 pendingChange.Source = ChangeTarget.None;
                 pendingChange.IsSelectable = false;
             }
-            else if (syncObject.Type == DatabaseDifferenceType.Different)
+            else if (syncObject.Type == DatabaseDifferenceType.Different || syncObject.Type == DatabaseDifferenceType.DifferentObjectsWithSameIdentifier)
             {
                 pendingChange.Action = source == ChangeTarget.Sandbox ? ChangeAction.DeployToSandbox : ChangeAction.DeployToShadow;
                 pendingChange.Source = source;
                 pendingChange.Summary = summaryText;
                 pendingChange.IsSelectable = true;
             }
-            else if (syncObject.Type == DatabaseDifferenceType.Left)
+            else if (syncObject.Type == DatabaseDifferenceType.OnlyIn1)
             {
                 pendingChange.Action = source == ChangeTarget.Sandbox ? ChangeAction.AddToProject : ChangeAction.UpdateInProject;
                 pendingChange.Source = source;
                 pendingChange.IsSelectable = true;
             }
-            else if (syncObject.Type == DatabaseDifferenceType.Right)
+            else if (syncObject.Type == DatabaseDifferenceType.OnlyIn2)
             {
                 pendingChange.Action = source == ChangeTarget.Sandbox ? ChangeAction.RemoveFromSandbox : ChangeAction.RemoveFromShadow;
                 pendingChange.Source = source;
@@ -72,7 +72,7 @@ namespace RenbeDor.PendingChanges
             }
             else
             {
-                new Exception("Unknown change scenario detected");
+                throw new Exception("Unknown change scenario detected");
             }
             pendingChange.SyncObject = syncObject;
             pendingChange.CatalogObject = null;

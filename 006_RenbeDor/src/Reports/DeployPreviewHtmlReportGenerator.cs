@@ -189,7 +189,7 @@ namespace RenbeDor.Reports
             writer.WriteStartElement("differences");
             foreach (IDatabaseDifference dif in obDatabaseDifferences)
             {
-                if (dif.Type != DatabaseDifferenceType.Identical && dif.Selected)
+                if (dif.Type != DatabaseDifferenceType.Equal && dif.Selected)
                 {
                     writer.WriteStartElement("difference");
                     writer.WriteAttributeString("objecttype", dif.ObjectType.ToString().ToLower());
@@ -203,7 +203,7 @@ namespace RenbeDor.Reports
                     {
                         // Object exists only on side 1. Side 2 gets an empty object element with a
                         // blank owner so both sides are always present.
-                        case DatabaseDifferenceType.AbsentIn2:
+                        case DatabaseDifferenceType.OnlyIn1:
                             writer.WriteStartElement("object");
                             writer.WriteAttributeString("owner", ((ITSqlObject)dif.ObjectIn1).Owner);
                             writer.WriteAttributeString("id", "1");
@@ -217,7 +217,7 @@ namespace RenbeDor.Reports
                             break;
 
                         // Mirror case: the object exists only on side 2.
-                        case DatabaseDifferenceType.AbsentIn1:
+                        case DatabaseDifferenceType.OnlyIn2:
                             writer.WriteStartElement("object");
                             writer.WriteAttributeString("owner", "");
                             writer.WriteAttributeString("id", "1");

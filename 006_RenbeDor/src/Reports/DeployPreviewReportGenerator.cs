@@ -51,7 +51,7 @@ namespace RenbeDor.Reports
                 }
                 // Escaped because these strings are embedded in HTML release notes and the NuSpec
                 // XML.
-                var databaseDescription = SecurityElement.Escape(databaseProject.SandboxDatabaseProperties.FormatDbServerAndName());
+                var databaseDescription = SecurityElement.Escape(DatabaseStringHelpers.FormatDbServerAndName(databaseProject.SandboxDatabaseProperties));
 
                 var currentDateStr =
                     SecurityElement.Escape(string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now));
@@ -99,7 +99,7 @@ namespace RenbeDor.Reports
 
                         // Order matters: the shadow is deployed first, then snapshotted, then the
                         // sandbox is refreshed against that snapshot file.
-                        ShadowDeploymentService.DeployShadowDatabase(databaseProject, progressReporter, Log);
+                        ShadowDeploymentService.DeployShadowDatabase(databaseProject, progressReporter, Log, migrationsBeforeBaseline);
                         shadowSnapshotFile = CompareSnapshotGenerator.GenerateSnapshotFromDatabase(databaseProject);
 
                         var sandboxChanges = RefreshService.Refresh(databaseProject, progressReporter,

@@ -156,7 +156,7 @@ namespace RenbeDor.Reports
                     {
                         // Every remaining candidate is selected before Synchronize and Revert
                         // below build their scripts.
-                        change.ForceSelect();
+                        change.ForceSelect(true);
                     }
 
                     // Existence checks are forced on for this Synchronize only. The finally block

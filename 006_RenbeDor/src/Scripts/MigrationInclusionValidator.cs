@@ -1,5 +1,4 @@
 using Microsoft.Build.Utilities;
-using RenbeDor.Exceptions;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -14,7 +14,7 @@ namespace RenbeDor.Scripts
             scriptWriter.AppendLine();
             string beginCommentLine = string.Empty;
             string endCommentLine = string.Empty;
-            if (migr.MigrationType == Entities.MigrationType.Incremental)
+            if (migr.MigrationType == Entities.MigrationType.DeployOnce)
             {
                 beginCommentLine = TSqlStringHelpers.PadSqlComment(" BEGIN INCREMENTAL MIGRATION: \"" + migr.SubPath + "\" ");
                 endCommentLine = TSqlStringHelpers.PadSqlComment(" END INCREMENTAL MIGRATION: \"" + migr.SubPath + "\" ");

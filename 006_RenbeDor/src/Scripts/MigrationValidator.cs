@@ -1,5 +1,4 @@
 using Microsoft.Build.Utilities;
-using RenbeDor.Exceptions;
 using RenbeDor.Migrations;
 using System;
 using System.Collections.Concurrent;

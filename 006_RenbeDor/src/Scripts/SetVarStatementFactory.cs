@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using RenbeDor.Build;
 using RenbeDor.Connections;
 using RenbeDor.Filesystem;
 

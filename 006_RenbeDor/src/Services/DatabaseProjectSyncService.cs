@@ -30,7 +30,7 @@ namespace RenbeDor.Services
             if (generatedMigration != null)
             {
                 generatedMigrationFilePath = generatedMigration.MigrationFile.FullName;
-                generatedMigrationSql = generatedMigration.GetSqlString(full: true);
+                generatedMigrationSql = generatedMigration.GetSqlString(reparseFromSqlBuilder: true);
                 return result;
             }
 

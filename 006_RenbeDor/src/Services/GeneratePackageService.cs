@@ -89,7 +89,7 @@ namespace RenbeDor.Services
 
             // USE, migration-log setup and baseline go in first with autoCommit. The log is
             // therefore in place before any migration batch checks it.
-            scriptBuilder.AddBatches(preTransactionBatches, autoCommit: true);
+            scriptBuilder.AddBatches(preTransactionBatches, allowTransactions: false);
 
             foreach (var migration in workingMigrations)
             {

@@ -38,7 +38,7 @@ namespace RenbeDor.Services
         /// <param name="oneTransactionPerMigration">If true, each migbration will be created in its own transaction</param>
         /// <param name="includePrePostDeployScripts">If true, Pre and Post Deployment scripts will be inlined into the generated script</param>
         /// <param name="taskLoggingHelper">For logging messages as part of a build</param>
-        public static void GeneratePatchScript(IList<Migration> migrations, bool markAsImported, IDatabaseProject databaseProject, IList<Migration> baselineMigrations, string targetDatabaseName, IConnProperties targetConnection, bool showTeamCityMessages, bool oneTransactionPerMigration, bool includePrePostDeployScripts, FileInfo outputFile, TaskLoggingHelper taskLoggingHelper)
+        public static void GeneratePatchScript(IList<Migration> migrations, bool markAsImported, IDatabaseProject databaseProject, IList<Migration> baselineMigrations, string targetDatabaseName, IConnProperties targetConnection, bool showTeamCityMessages, bool oneTransactionPerMigration, bool includePrePostDeployScripts, FileInfo outputFile, TaskLoggingHelper taskLoggingHelper = null)
         {
             // Validation comes before the delete below, so invalid input leaves any existing
             // output file in place.
@@ -94,7 +94,7 @@ namespace RenbeDor.Services
 
             // These fixed batches go in before any migration batch, so the log table and baseline
             // are in place when migrations run.
-            scriptBuilder.AddBatches(patchScriptBatches, @fixed: true);
+            scriptBuilder.AddBatches(patchScriptBatches, allowTransactions: false);
 
             // LINQ Except also removes duplicates, so a migration listed twice is scripted once.
             // Baseline migrations are only recorded by the baseline batch and are never scripted
@@ -105,7 +105,7 @@ namespace RenbeDor.Services
                 foreach (var migr in migrationsToInclude)
                 {
                     // Migration types other than Upward, DeployChanges and AdHoc add no batches.
-                    if (migr.MigrationType == MigrationType.Upward || migr.MigrationType == MigrationType.DeployChanges)
+                    if (migr.MigrationType == MigrationType.DeployOnce || migr.MigrationType == MigrationType.DeployChanges)
                     {
                         var script = _getUnconditionalBatches(migr, databaseProject, true);
                         scriptBuilder.AddBatches(script, migr.AutomaticTransactionHandling);
@@ -305,7 +305,7 @@ namespace RenbeDor.Services
             }
             else if (showTeamCityMessages && migrationCountForOutput == 1)
             {
-                var firstMigration = migrationList[0].MigrationFile.Name;
+                var firstMigration = migrationList.Except(baselineMigrationList).First().MigrationFile.Name;
                 outputDeployedSuccessfully = string.Format("\"{0}\" deployed successfully", firstMigration);
                 outputPendingDeployment = string.Format("\"{0}\" pending deployment", firstMigration);
             }

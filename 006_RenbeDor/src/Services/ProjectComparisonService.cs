@@ -22,7 +22,7 @@ namespace RenbeDor.Services
     {
         public static void CompareWithProject(IDatabaseProject databaseProject, ProjectSyncType syncType, IEnumerable<PendingChange> pendingChanges, ProgressReporterWrapper progressReporterWrapper, DirectoryInfo destinationFolder, DatabaseObjectType[] supportedObjectTypes, bool markAsDeployed, bool organiseFilesBySchema, IConnProperties syncSource)
         {
-            IConnectionProperties sourceConnectionProperties = ConnectionPropertiesFactory.CreateConnectionProperties(syncSource, null);
+            ILiveConnectionInstructions sourceConnectionProperties = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(syncSource, null);
 
             // Treat everything as dbo because schemas are folders for our Sync operation
             var sourceOptions = CompareOptionsProvider.ConfigureSqlCompareSdk(databaseProject.Settings, databaseProject.SqlDSP);
@@ -87,7 +87,7 @@ namespace RenbeDor.Services
         }
 
         // Normalise the source data access
-        private static void _RegisterSourceDatabase(IConnectionProperties sourceConnectionProperties, IDatabase sourceDB, IComparisonOptions options, ProgressReporterWrapper progressReporterWrapper)
+        private static void _RegisterSourceDatabase(ILiveConnectionInstructions sourceConnectionProperties, IDatabase sourceDB, IComparisonOptions options, ProgressReporterWrapper progressReporterWrapper)
         {
             // Register the sql server source
             sourceDB.Status += progressReporterWrapper.StatusCallback;

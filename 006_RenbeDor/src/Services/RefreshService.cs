@@ -104,8 +104,8 @@ namespace RenbeDor.Services
 
             // The sourceDatabaseName override applies to the Sandbox side only. Both connections
             // are shared by the data thread and the schema compare.
-            var dataConnSource = ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.SandboxDatabaseProperties, sourceDatabaseName);
-            var dataConnDest = ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.ShadowDatabaseProperties);
+            var dataConnSource = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.SandboxDatabaseProperties, sourceDatabaseName);
+            var dataConnDest = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.ShadowDatabaseProperties);
             // Thread failures are captured here and rethrown on the calling thread after Join. An
             // unhandled exception on a worker thread would end the process.
             Exception dataThreadException = null;
@@ -277,6 +277,9 @@ namespace RenbeDor.Services
                         excludedObjectsRegex, 
                         deployOnChangeEnabled,
                         isBoundToDependentObjects);
+                    // This entry replaces the one the list appender above already made for the
+                    // same difference.
+                    databaseProject.PendingChanges.RemoveAll(p => (p as PendingSchemaChange)?.SyncObject == diff);
                     databaseProject.PendingChanges.Add(pc);
                 }
 

@@ -60,8 +60,8 @@ namespace RenbeDor.Services
                     IComparisonOptions options = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
 
                     // view in the opposite order
-                    var connProps = ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.SandboxDatabaseProperties, sourceDatabaseName);
-                    var connProps2 = ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.ShadowDatabaseProperties);
+                    var connProps = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.SandboxDatabaseProperties, sourceDatabaseName);
+                    var connProps2 = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(databaseProject.ShadowDatabaseProperties);
 
                     // Shadow is the source here, so the generated script turns Sandbox objects
                     // back into their Shadow form.

@@ -6,8 +6,6 @@ using System.Text;
 using RenbeDor.Baseline;
 using RenbeDor.Comparison;
 using RenbeDor.Comparison.Facade;
-using RenbeDor.DifferenceArranging;
-using RenbeDor.DifferenceArranging.Items;
 using RenbeDor.Entities;
 using RenbeDor.Migrations;
 using RenbeDor.PendingChanges;

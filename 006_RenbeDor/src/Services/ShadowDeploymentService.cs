@@ -24,7 +24,7 @@ namespace RenbeDor.Services
         /// wrapped with the shadow server and database name.
         /// </summary>
         public static DeployType DeployShadowDatabase(IDatabaseProject databaseProject, ProgressReporter progressHandler,
-            TaskLoggingHelper logger, IEnumerable<Migration> baseline)
+            TaskLoggingHelper logger, IEnumerable<Migration> baseline = null)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace RenbeDor.Services
                 // before anything is dropped.
                 if (deployType != DeployType.BuildOnly && databaseProject.ShadowDatabaseProperties.IsAzure())
                 {
-                    throw new DeploymentException(Resources.ShadowNotSupportedOnAzureMessage);
+                    throw new DeploymentException(Resources.ShadowNotSupportedOnAzureMessage, null);
                 }
 
                 if (deployType == DeployType.DropAndRebuild  || deployType == DeployType.DropAndRebuildForDbChanges)
@@ -96,13 +96,13 @@ namespace RenbeDor.Services
                     {
                         progressHandler.CurrentStatus = "Redeploying Shadow database to rollback recent changes...";
                     }
-                    else if (deployType == DeployType.Incremental)
+                    else if (deployType == DeployType.BuildOnly)
                     {
-                        progressHandler.CurrentStatus = "Deploying Shadow database...";
+                        progressHandler.CurrentStatus = "Incrementally deploying to Shadow database...";
                     }
                     else
                     {
-                        progressHandler.CurrentStatus = "Incrementally deploying to Shadow database...";
+                        progressHandler.CurrentStatus = "Deploying Shadow database...";
                     }
 
                     SqlCmdExecutor.ExecuteSqlCmdScriptIfNoErrors(databaseProject, databaseProject.ShadowDatabaseProperties,

@@ -16,7 +16,7 @@ namespace RenbeDor.SqlCompare
             using (var comparisonDatabase = ComparisonFactory.CreateDatabase())
             {
                 // connection string properties are used
-                var connectionProperties = ConnectionPropertiesFactory.CreateConnectionProperties(shadowDatabaseConnectionProperties);
+                var connectionProperties = Connections.ConnectionPropertiesFactory.CreateConnectionProperties(shadowDatabaseConnectionProperties);
 
                 // get the default options from the default project type which is to just create one database schematically identical to our
                 // shadow db

@@ -132,7 +132,7 @@ namespace RenbeDor.TransactSql
         /// <summary>
         /// Wraps one statement for places that need a statement list, such as an IF body block.
         /// </summary>
-        public static StatementList CreateStatementList(TSqlStatement stmt)
+        public static StatementList CreateStatementList(this TSqlStatement stmt)
         {
             var stmtList = new StatementList();
             stmtList.Statements.Add(stmt);

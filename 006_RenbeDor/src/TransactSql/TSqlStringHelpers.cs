@@ -16,10 +16,10 @@ namespace RenbeDor.TransactSql
             return input.PadLeft(paddingLength, padChar).PadRight(totalWidth, padChar);
         }
 
-        public static string PadSqlComment(this string input, int totalWidth, char padChar = '-')
+        public static string PadSqlComment(this string input, int totalWidth = Reports.MigrationConstants.SCRIPT_COMMENT_TOTAL_WIDTH, char padChar = '-')
         {
             var paddingLength = totalWidth - (totalWidth - input.Length) / 2;
-            return "--" + input.PadLeft(paddingLength - 2, padChar).PadRight(totalWidth, padChar);
+            return "--" + input.PadLeft(paddingLength - 2, padChar).PadRight(totalWidth - 2, padChar);
         }
     }
 }

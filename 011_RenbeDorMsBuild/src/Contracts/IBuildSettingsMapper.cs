@@ -1,5 +1,4 @@
 using Microsoft.Build.Execution;
-using ZalriLio.Versioning.Engine.Api.VersioningProject;
 
 namespace RenbeDor.MsBuild.Contracts
 {

@@ -9,6 +9,7 @@ namespace RenbeDor.MsBuild.Implementation
     using RenbeDor.Services;
     using RenbeDor.Migrations;
     using RenbeDor.Connections;
+    using RenbeDor.Entities;
     using RenbeDor.Licensing;
     using RenbeDor.TransactSql;
     using RenbeDor.Filesystem;
@@ -25,7 +26,7 @@ namespace RenbeDor.MsBuild.Implementation
     {
         private readonly IBuildEngine _buildEngine;
         private readonly ITaskLoggingHelperWrapper _log;
-        private readonly FurReporter _reporter;
+        private readonly IFurReporter _reporter;
         private readonly ISentry _sentry;
         private readonly DBBuildTaskRequest _dbBuildTaskRequest;
         private readonly DBBuildTaskResult _result = new DBBuildTaskResult();

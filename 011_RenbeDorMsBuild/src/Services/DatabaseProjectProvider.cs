@@ -5,7 +5,7 @@ using ZalriLio.Versioning.Core.Connections;
 using ZalriLio.Versioning.Core.MsBuild.VersioningProject;
 using ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings;
 using ZalriLio.Versioning.Core.VersioningProject;
-using ZalriLio.Versioning.Engine.Api.VersioningProject;
+using RenbeDor.Filesystem;
 
 namespace RenbeDor.MsBuild.Services
 {

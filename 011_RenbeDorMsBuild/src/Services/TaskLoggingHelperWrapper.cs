@@ -11,7 +11,7 @@ namespace RenbeDor.MsBuild.Services
     /// Routes tool output to the MSBuild task log. Errors are also copied to the "MSBuildLogger"
     /// log4net logger.
     /// </summary>
-    public class TaskLoggingHelperWrapper : IBuildOutput, ZalriLio.Versioning.Engine.Api.ILogger
+    public class TaskLoggingHelperWrapper : IBuildOutput, ZalriLio.Versioning.Engine.Api.ILogger, Implementation.ITaskLoggingHelperWrapper
     {
         private static readonly ILog Log4NetLogger;
 
@@ -26,6 +26,18 @@ namespace RenbeDor.MsBuild.Services
         }
 
         private TaskLoggingHelper MsBuildLogger { get; }
+
+        public TaskLoggingHelper Log => MsBuildLogger;
+
+        public bool HasLoggedErrors => MsBuildLogger.HasLoggedErrors;
+
+        public void LogVerbose(string message) => Detailed(message);
+
+        public void LogError(string message) => Error(message);
+
+        public void LogWarning(string message, string file) => Warn(file, message);
+
+        public void LogMessageFromText(string message, MessageImportance importance) => MsBuildLogger.LogMessageFromText(message, importance);
 
         public void Detailed(string message)
         {

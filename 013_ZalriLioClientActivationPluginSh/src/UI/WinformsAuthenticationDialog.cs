@@ -10,6 +10,7 @@ using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Components;
 using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Events;
 using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Navigation;
 using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Styles;
+using View = ZalriLio.Client.ActivationPluginShim.Vsix.UI.Navigation.View;
 
 namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI
 {
@@ -17,7 +18,7 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI
 	/// Borderless dialog whose body shows exactly one page at a time. The controller decides
 	/// navigation, sign-out and link handling, and this class only renders the pages.
 	/// </summary>
-	internal sealed class WinformsAuthenticationDialog : Form, IAuthenticationDialog
+	internal sealed class WinformsAuthenticationDialog : Form, IAuthenticationDialog, IDisposableShimDialog
 	{
 		private readonly IDictionary<View, Control> m_DialogViewControlMap = new Dictionary<View, Control>();
 		private readonly IWin32Window m_OwningWindow;

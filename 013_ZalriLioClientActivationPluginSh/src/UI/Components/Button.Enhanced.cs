@@ -207,7 +207,7 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Components
 			// button.
 			using (var parentBackground = new SolidBrush(StyleProvider.ControlBackgroundColorOrFallback(Parent)))
 			{
-				graphics.FillRectanglularPath(parentBackground, parentBounds, cornerRadius: 0);
+				graphics.FillRectanglularPath(parentBackground, parentBounds, radius: 0);
 			}
 
 			var appearance = GetAppearance();

@@ -6,6 +6,7 @@ using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Styles;
 using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Styles.AppearanceSets;
 using ZalriLio.Client.ActivationPluginShim.Vsix.UI.Styles.Appearances;
 using ZalriLio.Client.ActivationPluginShim.Vsix.Properties;
+using Appearance = ZalriLio.Client.ActivationPluginShim.Vsix.UI.Styles.Appearances.Appearance;
 
 namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Components
 {

@@ -1,4 +1,4 @@
-namespace RenbeDor.MsBuild
+namespace RenbeDor.MsBuild.Performers
 {
     using RenbeDor.Entities;
     using RenbeDor.Filesystem;
@@ -13,21 +13,30 @@ namespace RenbeDor.MsBuild
     using System.Collections.Generic;
     using System.Linq;
     using Microsoft.Build.Utilities;   
+    using System.Threading;
+    using Autofac;
+    using RenbeDor.Licensing;
+    using ZalriLio.Versioning.Core.BuildExecution;
+    using ZalriLio.Versioning.Core.BuildExecution.Patching;
     using IO = System.IO;
 
     /// <summary>
     /// Writes a patch script for the pending migrations against the target. In unattended builds it
     /// also writes deploy preview and drift reports through the shadow database.
     /// </summary>
-    public class DBPatchTask : RenbeDorTask
+    internal class PatchTaskPerformer : ITaskPerformer<PatchTaskRequest, PatchTaskResult>
     {
-        [Required]
-        public string[] Scripts { get; set; }
-        [Required]
-        public string ConnectionString { get; set; }
-        [Required]
+        private readonly TaskLoggingHelper Log;
+        private readonly ILifetimeScope _scope;
+
+        public PatchTaskPerformer(TaskLoggingHelper log, ILifetimeScope scope)
+        {
+            Log = log;
+            _scope = scope;
+        }
+
+        public string DatabaseName { get; set; }
         public string OutputDirectory { get; set; }
-        [Required]
         public string PatchScriptName { get; set; }
         public bool SkipDriftAnalysis { get; set; }
         public bool SkipDeployPreview { get; set; }
@@ -37,28 +46,39 @@ namespace RenbeDor.MsBuild
         public string OctoPackNuSpecFilePath { get; set; }
         public string DriftReportFileName { get; set; }
         public string ReportStyle { get; set; }
-        [Required]
-        public string[] PropertiesFile { get; set; }
-        [Output]
         public ITaskItem[] IntermediateFileWrites { get; set; }
-        [Output]
         public bool DatabaseCreatePending { get; set; }
-        public string ShadowConnectionString { get; set; }
-        public string ShadowDatabase { get; set; }
-        public string DatabasePackageVersion { get; set; }
 
         /// <summary>
-        /// Executes and calls the build task from the corresponding TaskLogic
+        /// The request's project already carries the target connection, the mapped settings and
+        /// the package version; the new request has no shadow inputs.
         /// </summary>
-        /// <param name="succeeded"></param>
-        protected override void Execute(out bool succeeded)
+        public PatchTaskResult Execute(PatchTaskRequest request, CancellationToken cancellationToken)
         {
-            // The started event is recorded before any validation, so runs that fail input checks
-            // are counted too.
-            factory.Create("ms-build").RecordFurEvent("db-patch.started");
+            DatabaseName = request.DatabaseName;
+            OutputDirectory = request.OutputDirectory;
+            PatchScriptName = request.PatchScriptName;
+            SkipDriftAnalysis = request.SkipDriftAnalysis;
+            SkipDeployPreview = request.SkipDeployPreview;
+            DriftSyncScriptFileName = request.DriftSyncScriptFileName;
+            DeployPreviewReportFileName = request.DeployPreviewReportFileName;
+            DeployPreviewSummaryFileName = request.DeployPreviewSummaryFileName;
+            OctoPackNuSpecFilePath = request.OctoPackNuSpecFilePath;
+            DriftReportFileName = request.DriftReportFileName;
+            ReportStyle = request.ReportStyle;
 
-            IO.DirectoryInfo schemaObjectRootDir = SchemaObjectDirectoryProvider.GetSchemaObjectSubDir(ProjectFolder);
+            bool succeeded;
+            Execute(request, out succeeded);
+            return new PatchTaskResult
+            {
+                Succeeded = succeeded,
+                IntermediateFileWrites = (IntermediateFileWrites ?? new ITaskItem[0]).Select(x => x.ItemSpec).ToList(),
+                DatabaseCreatePending = DatabaseCreatePending
+            };
+        }
 
+        private void Execute(PatchTaskRequest request, out bool succeeded)
+        {
             // ReportStyle is parsed before any database or file work, so a bad value fails fast. A
             // null value fails TryParse and is shown as empty in the error.
             if (!Enum.TryParse<ReportStyle>(ReportStyle, out ReportStyle reportStyle))
@@ -71,16 +91,10 @@ namespace RenbeDor.MsBuild
 
             LogVerbose($"Parsed ReportStyle: {reportStyle}");
 
-            var connProperties = new ConnProperties(ConnectionString, DatabaseName);
+            var connProperties = request.DatabaseProject.SandboxDatabaseProperties;
             
-            ConnProperties shadowConnProperties = null;
-            // Shadow properties exist only when both the connection string and the database name
-            // are set. A null value turns off the preview and drift steps later.
-            if (!string.IsNullOrEmpty(ShadowConnectionString) && !string.IsNullOrEmpty(ShadowDatabase))
-            {
-                LogVerbose("Creating Shadow Connection Properties");
-                shadowConnProperties = new ConnProperties(ShadowConnectionString, ShadowDatabase, DatabaseType.Shadow);
-            }
+            // A null value turns off the preview and drift steps later.
+            IConnProperties shadowConnProperties = request.DatabaseProject.ShadowDatabaseProperties;
 
             LogMessage("Building patch for the [" + DatabaseName + "] database on [" + connProperties.DatabaseServerDisplay + "]...\r\n");
 
@@ -89,10 +103,7 @@ namespace RenbeDor.MsBuild
             try
             {
                 LogVerbose("Initialising Database Project");
-                databaseProject = DatabaseProjectFactory.CreateDatabaseProject(DatabaseName, schemaObjectRootDir, connProperties, shadowConnProperties, SqlDSPProvider.GetSqlDSPFromSchemaProviderName(DatabaseSchemaProviderName), "");
-
-                BuildSettingsMapper.MapMsBuildSettingsToProject(ProjectInstanceProvider.GetProjectInstance(BuildEngine), databaseProject.Settings);
-                databaseProject.Settings.DatabasePackageVersion = DatabasePackageVersion;
+                databaseProject = (DatabaseProject)request.DatabaseProject;
 
                 // Builds outside Visual Studio count as unattended. Only those runs produce the
                 // preview and drift reports.
@@ -101,7 +112,7 @@ namespace RenbeDor.MsBuild
 
                 // Unlike the other tasks, this denial logs only at verbose level, so the task
                 // succeeds unless the licence check logged its own errors.
-                if (!Sentry.GrantsAccess())
+                if (!_scope.Resolve<ISentry>(new NamedParameter("BuildingInsideVisualStudio", databaseProject.Settings.BuildingInsideVisualStudio)).GrantsAccess())
                 {
                     LogVerbose("Licensing has denied access");
                     succeeded = !Log.HasLoggedErrors;
@@ -152,16 +163,16 @@ namespace RenbeDor.MsBuild
                         LogVerbose("Generating patch script");
                         GeneratePatchService.GeneratePatchScript(
                             migrationsPendingDeployment, 
-                            suppressTransaction: false, 
+                            markAsImported: false, 
                             databaseProject: databaseProject, 
                             baselineMigrations: baselineMigrations,
-                            databaseName: DatabaseName,
-                            sandboxDatabaseProperties: databaseProject.SandboxDatabaseProperties,
-                            noBanner: databaseProject.Settings.BuildTeamCityMessage(),
-                            disableAutoStatements: false,
-                            hideWarnings: true,
+                            targetDatabaseName: DatabaseName,
+                            targetConnection: databaseProject.SandboxDatabaseProperties,
+                            showTeamCityMessages: databaseProject.Settings.BuildTeamCityMessage(),
+                            oneTransactionPerMigration: false,
+                            includePrePostDeployScripts: true,
                             outputFile: patchFile,
-                            log: Log);
+                            taskLoggingHelper: Log);
 
                         // This stays null when generation is skipped, so DatabaseCreatePending
                         // becomes false rather than true.
@@ -169,9 +180,9 @@ namespace RenbeDor.MsBuild
                         LogVerbose($"DeployTypePending: {deployTypePending}");
                     }
 
-                    // True only when the pending deploy type is Drop, which means the target would
-                    // be created from scratch.
-                    DatabaseCreatePending = (deployTypePending == DeployType.Drop);
+                    // True only when the pending deploy type is CreateNewDatabase, which means the
+                    // target would be created from scratch.
+                    DatabaseCreatePending = (deployTypePending == DeployType.CreateNewDatabase);
                     LogVerbose($"DatabaseCreatePending: {DatabaseCreatePending}");
                 }
                 catch (Exception e)
@@ -277,12 +288,12 @@ namespace RenbeDor.MsBuild
 
             DeployPreviewReportGenerator.GenerateDeployPreview(
                 databaseProject: databaseProject,
-                octoPackSettingsFile: octoPackSettingsFile,
-                deployPreviewFile: deployPreviewFile,
-                deploySummaryFile: deploySummaryFile,
-                outputScriptPath: outputScriptPath,
+                octopusNuSpecFile: octoPackSettingsFile,
+                reportOutputFile: deployPreviewFile,
+                deploySummaryOutputFile: deploySummaryFile,
+                scriptFile: outputScriptPath,
                 reportStyle: reportStyle,
-                log: Log);
+                Log: Log);
 
             // Only the preview report is registered. The summary file is written but is not added
             // to fileWrites.
@@ -308,6 +319,26 @@ namespace RenbeDor.MsBuild
             {
                 LogWarning($"This migration has changed since it was deployed to {connectionDisplay}. These changes will not be applied to the target unless the database is dropped/redeployed.", migration.MigrationFile.FullName);
             }
+        }
+
+        private void LogError(string message)
+        {
+            Log.LogError("", "", "", "", 0, 0, 0, 0, message);
+        }
+
+        private void LogWarning(string message, string file = "")
+        {
+            Log.LogWarning("", "", "", file, 0, 0, 0, 0, message);
+        }
+
+        private void LogMessage(string message)
+        {
+            Log.LogMessageFromText(message, MessageImportance.High);
+        }
+
+        private void LogVerbose(string message)
+        {
+            Log.LogMessageFromText(message, MessageImportance.Low);
         }
     }
 }

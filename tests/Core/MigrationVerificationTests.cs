@@ -1,0 +1,54 @@
+using System.IO;
+using System.Linq;
+using RenbeDor.Migrations;
+using RenbeDor.Services;
+using Xunit;
+
+namespace RenbeDor.Tests.Core
+{
+    public class MigrationVerificationTests
+    {
+        [Fact]
+        public void VerifyReportsThreePartReferenceAndUseOfTheProjectDatabase()
+        {
+            var shop = new CoreTestProject("CrossDatabaseProject");
+            DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(shop.Project, shop.Log);
+            Assert.Equal(new[] { "0001_CreateCustomer.sql", "0002_CopyCustomers.sql", "0003_IndexCustomerName.sql" }, shop.Project.Migrations.Select(m => m.MigrationFile.Name));
+            Assert.Empty(shop.Errors);
+
+            VerifyService.VerifyProjectScripts(shop.Project, new FileInfo[0], shop.Log);
+
+            Assert.Equal(2, shop.Errors.Count);
+            Assert.All(shop.Errors, e => Assert.EndsWith("0002_CopyCustomers.sql", e.File));
+            Assert.Contains(shop.Errors, e => e.Message.Contains("USE [Shop]") && e.LineNumber == 2);
+            Assert.Contains(shop.Errors, e => e.LineNumber == 4 && !e.Message.Contains("USE"));
+        }
+
+        [Fact]
+        public void FilteredLoadKeepsDeployOrderWithoutIndexes()
+        {
+            var shop = new CoreTestProject("CrossDatabaseProject");
+            var filter = shop.Project.MigrationsDirectory.GetFiles("*.sql").Where(f => !f.Name.StartsWith("0001")).OrderByDescending(f => f.Name).ToList();
+
+            for (var i = 0; i < 10; i++)
+            {
+                DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(shop.Project, shop.Log, filter);
+
+                Assert.True(shop.Project.IsFiltered);
+                Assert.All(shop.Project.Migrations, m => Assert.Null(m.Index));
+                Assert.Equal(new[] { "0002_CopyCustomers.sql", "0003_IndexCustomerName.sql" }, shop.Project.Migrations.Select(m => m.MigrationFile.Name));
+            }
+        }
+
+        [Fact]
+        public void NewMigrationCanBeCancelled()
+        {
+            var shop = new CoreTestProject("ShopProject");
+
+            var migration = MigrationFactory.CreateNewMigrationFromProject(shop.Project, Entities.MigrationType.DeployOnce);
+            migration.Cancel();
+
+            Assert.True(migration.IsCancelled);
+        }
+    }
+}
