@@ -6,6 +6,10 @@ using Microsoft.Win32;
 using RenbeDor.Analytics;
 using Xunit;
 
+// Every container that loads AnalyticsModule (the MSBuild and licensing tests build them too) reads
+// the pfurEventLog value that the first test below sets, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RenbeDor.Tests.Analytics
 {
     [Collection("Registry")]
