@@ -279,7 +279,8 @@ namespace RenbeDor.Services
                         isBoundToDependentObjects);
                     // This entry replaces the one the list appender above already made for the
                     // same difference.
-                    databaseProject.PendingChanges.RemoveAll(p => (p as PendingSchemaChange)?.SyncObject == diff);
+                    // The comparison wraps its differences anew on each pass, so they are matched by name and type.
+                    databaseProject.PendingChanges.RemoveAll(p => p is PendingSchemaChange schemaChange && schemaChange.SyncObject.Type == diff.Type && schemaChange.SyncObject.Name == diff.Name);
                     databaseProject.PendingChanges.Add(pc);
                 }
 
