@@ -2,6 +2,7 @@ using System;
 using Autofac;
 using RenbeDor.Analytics;
 using RenbeDor.Licensing.Facade;
+using RenbeDor.MsBuild;
 using RenbeDor.MsBuild.Performers;
 using ZalriLio.Versioning.Core.BuildExecution;
 using ZalriLio.Versioning.Core.BuildExecution.Building;
@@ -29,6 +30,8 @@ namespace ZalriLio.Versioning.Core.EngineFacade
             // modules sit here rather than in a task's scope.
             builder.RegisterModule<AnalyticsModule>();
             builder.RegisterModule<LicensingModule>();
+            // The sentry's usage reports come from MSBuild, as the task scopes' reports do.
+            builder.RegisterType<MsBuildComponentIdentifier>().As<IComponentIdentifier>();
 
             builder.RegisterType<BuildExceptionHandler>().As<IBuildExceptionHandler>();
             builder.RegisterType<BuildTaskPerformer>().As<ITaskPerformer<BuildTaskRequest, BuildTaskResult>>();
