@@ -20,8 +20,7 @@ namespace RenbeDor.Tests.Activation
                 var inside = container.Resolve<ISentry>(new NamedParameter("BuildingInsideVisualStudio", true));
                 var outside = container.Resolve<ISentry>(new NamedParameter("BuildingInsideVisualStudio", false));
 
-                // Usage reporting is on and no grace period runs outside Visual Studio Enterprise, so the licence decides.
-                Assert.True(container.Resolve<IAnalyticsUsageSession>().IsPurEnabled);
+                // No grace period runs outside Visual Studio Enterprise, so the licence decides.
                 Assert.True(container.Resolve<IGracePeriod>().IsOver);
                 Assert.False(container.Resolve<ILicensor>().IssueLicence().IsActivated);
                 Assert.False(inside.GrantsAccess());

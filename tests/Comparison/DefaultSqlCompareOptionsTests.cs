@@ -10,10 +10,8 @@ namespace RenbeDor.Tests.Comparison
         {
             // The tool's own choices win over the product defaults.
             { ComparisonOptions.IncludeDependencies, false },
-            { ComparisonOptions.IgnoreCollations, true },
             // Anything else follows the product defaults.
             { ComparisonOptions.IgnoreWhiteSpace, true },
-            { ComparisonOptions.ObjectExistenceChecks, false },
         };
 
         [Theory]

@@ -41,14 +41,16 @@ namespace RenbeDor.Tests.Core
         }
 
         [Fact]
-        public void NewMigrationCanBeCancelled()
+        public void CancellingANewMigrationDeletesItsScript()
         {
             var shop = new CoreTestProject("ShopProject");
 
             var migration = MigrationFactory.CreateNewMigrationFromProject(shop.Project, Entities.MigrationType.DeployOnce);
+            File.WriteAllText(migration.MigrationFile.FullName, "SELECT 1;");
             migration.Cancel();
 
             Assert.True(migration.IsCancelled);
+            Assert.False(File.Exists(migration.MigrationFile.FullName));
         }
     }
 }

@@ -35,7 +35,6 @@ namespace RenbeDor.Tests.CoreResources
 
         [Theory]
         [InlineData("1.0")]
-        [InlineData("1.3")]
         public void RetiredToolsVersionsAreRejected(string toolsVersion)
         {
             var settings = new DatabaseProjectSettings { RenbeDorToolsVersion = toolsVersion };

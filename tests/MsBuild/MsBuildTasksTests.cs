@@ -38,14 +38,19 @@ namespace RenbeDor.Tests.MsBuild
         }
 
         [Fact]
-        public void Build_WithGenerateCreateScript_WritesThePackageScript()
+        public void Build_WithGenerateCreateScript_WritesThePackageScript_WhenNoPackageVersionIsSet()
         {
             var projectDir = CopySample();
+            var projectFile = Path.Combine(projectDir, "SampleDatabase.sqlproj");
+            File.WriteAllText(projectFile, File.ReadAllText(projectFile).Replace("<DatabasePackageVersion>1.0.0</DatabasePackageVersion>", ""));
             Assert.True(Build(projectDir, "Build", out var log, "GenerateCreateScript=true"), log);
 
             var script = File.ReadAllText(Path.Combine(projectDir, "bin", "Debug", "SampleDatabase_Package.sql"));
             Assert.Contains("CREATE TABLE [dbo].[CustomerOrder]", script);
             Assert.Contains("c5e9f0a3-7b2d-4e18-8c6f-1d0a4b3e9f03", script);
+            // sqlcmd stops at a variable that no :setvar has defined before its first use.
+            var setVar = script.IndexOf(":setvar PackageVersion \"(undefined)\"");
+            Assert.InRange(setVar, 0, script.IndexOf("'$(PackageVersion)'"));
         }
 
         [Fact]

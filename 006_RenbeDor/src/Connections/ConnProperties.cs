@@ -106,17 +106,16 @@ namespace RenbeDor.Connections
             "IF @path IS NULL EXECUTE master.dbo.xp_instance_regread N'HKEY_LOCAL_MACHINE', N'Software\\Microsoft\\MSSQLServer\\MSSQLServer', N'BackupDirectory', @path OUTPUT;\r\n" +
             "SELECT @path;");
 
-        public string DefaultDataPath => _readServerPath(_instancePathQuery("InstanceDefaultDataPath", 1));
+        public string DefaultDataPath => _readServerPath(InstancePathQuery, new SqlParameter("@property", "InstanceDefaultDataPath"), new SqlParameter("@fileId", 1));
 
-        public string DefaultLogPath => _readServerPath(_instancePathQuery("InstanceDefaultLogPath", 2));
+        public string DefaultLogPath => _readServerPath(InstancePathQuery, new SqlParameter("@property", "InstanceDefaultLogPath"), new SqlParameter("@fileId", 2));
 
         public bool? DatabaseExistedAtConnTest { get; private set; }
 
         public bool DoesDatabaseExist()
         {
-            return ExecuteScalarReturnInt32("database exists",
-                "SELECT COUNT(*) FROM sys.databases WHERE [name] = N'" + _escapeLiteral(DatabaseName) + "';",
-                ConnectionStringNoInitCatalog) > 0;
+            return _executeScalarReturnInt32("database exists", "SELECT COUNT(*) FROM sys.databases WHERE [name] = @name;",
+                ConnectionStringNoInitCatalog, new SqlParameter("@name", DatabaseName)) > 0;
         }
 
         /// <summary>
@@ -124,8 +123,13 @@ namespace RenbeDor.Connections
         /// </summary>
         public int ExecuteScalarReturnInt32(string queryType, string sql, string connectionString = null)
         {
+            return _executeScalarReturnInt32(queryType, sql, connectionString);
+        }
+
+        private int _executeScalarReturnInt32(string queryType, string sql, string connectionString, params SqlParameter[] parameters)
+        {
             Log.Debug(string.Format("Querying {0} on {1} ({2})", queryType, DatabaseServerDisplay, DatabaseType));
-            var result = _executeScalar(sql, connectionString ?? ConnectionString);
+            var result = _executeScalar(sql, connectionString ?? ConnectionString, parameters);
             return result == null || result is DBNull ? 0 : Convert.ToInt32(result);
         }
 
@@ -138,9 +142,8 @@ namespace RenbeDor.Connections
             {
                 return false;
             }
-            return ExecuteScalarReturnInt32("migration log exists",
-                string.Format("SELECT CASE WHEN OBJECT_ID(N'{0}', N'{1}') IS NULL THEN 0 ELSE 1 END;",
-                    _escapeLiteral(_twoPartName(schemaName, tableName)), isView ? "V" : "U")) == 1;
+            return _executeScalarReturnInt32("migration log exists", "SELECT CASE WHEN OBJECT_ID(@table, @type) IS NULL THEN 0 ELSE 1 END;", null,
+                new SqlParameter("@table", _twoPartName(schemaName, tableName)), new SqlParameter("@type", isView ? "V" : "U")) == 1;
         }
 
         /// <summary>
@@ -149,11 +152,10 @@ namespace RenbeDor.Connections
         /// </summary>
         public bool DoesMigrationTableRequireUpgrade(string schemaName, string tableName, string viewName, SqlDSP sqlDsp)
         {
-            var table = _escapeLiteral(_twoPartName(schemaName, tableName));
-            return ExecuteScalarReturnInt32("migration log upgrade",
-                string.Format("SELECT CASE WHEN OBJECT_ID(N'{0}', N'V') IS NULL OR COL_LENGTH(N'{1}', N'version') IS NULL " +
-                              "OR COL_LENGTH(N'{1}', N'package_version') IS NULL OR COL_LENGTH(N'{1}', N'release_version') IS NULL THEN 1 ELSE 0 END;",
-                    _escapeLiteral(_twoPartName(schemaName, viewName)), table)) == 1;
+            return _executeScalarReturnInt32("migration log upgrade",
+                "SELECT CASE WHEN OBJECT_ID(@view, N'V') IS NULL OR COL_LENGTH(@table, N'version') IS NULL " +
+                "OR COL_LENGTH(@table, N'package_version') IS NULL OR COL_LENGTH(@table, N'release_version') IS NULL THEN 1 ELSE 0 END;", null,
+                new SqlParameter("@view", _twoPartName(schemaName, viewName)), new SqlParameter("@table", _twoPartName(schemaName, tableName))) == 1;
         }
 
         public DateTime? GetLastDeployedMigrationDate(string schemaName, string tableName)
@@ -185,13 +187,13 @@ namespace RenbeDor.Connections
         /// </summary>
         public DateTime? GetLastObjectModifiedDate(string migrationLogSchemaName, string migrationLogTableName, string migrationLogViewName)
         {
-            var logTable = _escapeLiteral(_twoPartName(migrationLogSchemaName, migrationLogTableName));
-            var logView = _escapeLiteral(_twoPartName(migrationLogSchemaName, migrationLogViewName));
-            return _toDateTime(_executeScalar(string.Format(
+            return _toDateTime(_executeScalar(
                 "SELECT MAX(o.[modify_date]) FROM sys.objects AS o WHERE o.[is_ms_shipped] = 0 " +
-                "AND o.[object_id] NOT IN (ISNULL(OBJECT_ID(N'{0}'), -1), ISNULL(OBJECT_ID(N'{1}'), -1)) " +
-                "AND o.[parent_object_id] NOT IN (ISNULL(OBJECT_ID(N'{0}'), -1), ISNULL(OBJECT_ID(N'{1}'), -1));",
-                logTable, logView), ConnectionString));
+                "AND o.[object_id] NOT IN (ISNULL(OBJECT_ID(@logTable), -1), ISNULL(OBJECT_ID(@logView), -1)) " +
+                "AND o.[parent_object_id] NOT IN (ISNULL(OBJECT_ID(@logTable), -1), ISNULL(OBJECT_ID(@logView), -1));",
+                ConnectionString,
+                new SqlParameter("@logTable", _twoPartName(migrationLogSchemaName, migrationLogTableName)),
+                new SqlParameter("@logView", _twoPartName(migrationLogSchemaName, migrationLogViewName))));
         }
 
         public bool HasAtLeastOneUserObject(string migrationLogTableName)
@@ -323,27 +325,24 @@ namespace RenbeDor.Connections
         }
 
         /// <summary>
-        /// The server property (SQL Server 2012 and later), else the folder of master's data or
-        /// log file. Either ends with a backslash.
+        /// The server property @property (SQL Server 2012 and later), else the folder of master's
+        /// file @fileId (1 data, 2 log). Either ends with a backslash.
         /// </summary>
-        private static string _instancePathQuery(string serverProperty, int masterFileId)
-        {
-            return string.Format("SELECT ISNULL(CAST(SERVERPROPERTY('{0}') AS NVARCHAR (260)), " +
-                                 "(SELECT LEFT([physical_name], LEN([physical_name]) - CHARINDEX(N'\\', REVERSE([physical_name])) + 1) FROM sys.master_files WHERE [database_id] = 1 AND [file_id] = {1}));",
-                serverProperty, masterFileId);
-        }
+        private const string InstancePathQuery = "SELECT ISNULL(CAST(SERVERPROPERTY(@property) AS NVARCHAR (260)), " +
+            "(SELECT LEFT([physical_name], LEN([physical_name]) - CHARINDEX(N'\\', REVERSE([physical_name])) + 1) FROM sys.master_files WHERE [database_id] = 1 AND [file_id] = @fileId));";
 
-        private string _readServerPath(string sql)
+        private string _readServerPath(string sql, params SqlParameter[] parameters)
         {
-            var result = _executeScalar(sql, ConnectionStringNoInitCatalog);
+            var result = _executeScalar(sql, ConnectionStringNoInitCatalog, parameters);
             return result == null || result is DBNull ? string.Empty : (string)result;
         }
 
-        private object _executeScalar(string sql, string connectionString)
+        private object _executeScalar(string sql, string connectionString, params SqlParameter[] parameters)
         {
             using (var connection = new SqlConnection(connectionString))
             using (var command = new SqlCommand(sql, connection) { CommandType = CommandType.Text })
             {
+                command.Parameters.AddRange(parameters);
                 connection.Open();
                 return command.ExecuteScalar();
             }

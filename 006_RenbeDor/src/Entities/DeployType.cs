@@ -10,6 +10,7 @@ namespace RenbeDor.Entities
         DropAndRebuild,
         DropAndRebuildForDbChanges,
         BuildOnly,
+        Incremental,
         None
     }
 }

@@ -99,7 +99,7 @@ namespace RenbeDor.Reports
 
                         // Order matters: the shadow is deployed first, then snapshotted, then the
                         // sandbox is refreshed against that snapshot file.
-                        ShadowDeploymentService.DeployShadowDatabase(databaseProject, progressReporter, Log, migrationsBeforeBaseline);
+                        ShadowDeploymentService.DeployShadowDatabase(databaseProject, progressReporter, Log);
                         shadowSnapshotFile = CompareSnapshotGenerator.GenerateSnapshotFromDatabase(databaseProject);
 
                         var sandboxChanges = RefreshService.Refresh(databaseProject, progressReporter,

@@ -96,13 +96,13 @@ namespace RenbeDor.Services
                     {
                         progressHandler.CurrentStatus = "Redeploying Shadow database to rollback recent changes...";
                     }
-                    else if (deployType == DeployType.BuildOnly)
+                    else if (deployType == DeployType.Incremental)
                     {
-                        progressHandler.CurrentStatus = "Incrementally deploying to Shadow database...";
+                        progressHandler.CurrentStatus = "Deploying Shadow database...";
                     }
                     else
                     {
-                        progressHandler.CurrentStatus = "Deploying Shadow database...";
+                        progressHandler.CurrentStatus = "Incrementally deploying to Shadow database...";
                     }
 
                     SqlCmdExecutor.ExecuteSqlCmdScriptIfNoErrors(databaseProject, databaseProject.ShadowDatabaseProperties,
