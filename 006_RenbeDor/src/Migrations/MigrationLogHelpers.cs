@@ -124,7 +124,7 @@ namespace RenbeDor.Migrations
                 return appliedMigr.deployed == (int)MigrationDeployState.Imported;
             }
             catch { // We assume migration has been deployed for DeployOnce scripts (previous version didn't record "deployed" flag for DeployOnce)
-                return true;
+                return false;
             }
         }
 
