@@ -55,7 +55,6 @@ namespace RenbeDor.PendingChanges
             {
                 pendingChange.Action = source == ChangeTarget.Sandbox ? ChangeAction.DeployToSandbox : ChangeAction.DeployToShadow;
                 pendingChange.Source = source;
-                pendingChange.Summary = summaryText;
                 pendingChange.IsSelectable = true;
             }
             else if (syncObject.Type == DatabaseDifferenceType.OnlyIn1)
