@@ -109,17 +109,19 @@ namespace RenbeDor
 		{
 			foreach (var file in projectFilesToParse)
 			{
+				TSqlScript script;
+				bool rewrite;
 				using (var sr = new StreamReader(file.FullName))
 				{
 					Log.Debug(string.Format("Parsing Model Definition to ensure validity '{0}'...", file.Name));
 
-					TSqlScript script;
 					// The file is rewritten only when this returns true. Otherwise it is left as
 					// is.
-					if (RerunnableTSqlScriptParser.MakeScriptRerunnable(sr, sqlDsp, true, out script))
-					{
-						TSqlWriter.WriteFragmentToFile(script, file);
-					}
+					rewrite = RerunnableTSqlScriptParser.MakeScriptRerunnable(sr, sqlDsp, true, out script);
+				}
+				if (rewrite)
+				{
+					TSqlWriter.WriteFragmentToFile(script, file);
 				}
 				Log.Debug("Changed file: " + file.FullName);
 			}

@@ -19,8 +19,6 @@ namespace RenbeDor.TransactSql
         public static bool MakeScriptRerunnable(TextReader reader, SqlDSP sqlDsp, bool forceContinueOnError, out TSqlScript script)
         {
             var scriptText = reader.ReadToEnd();
-            // Closed here: the caller rewrites the file it read while its reader is still in scope.
-            reader.Dispose();
             IList<ParseError> errors;
             script = TSqlScriptParser.ParseScript(scriptText, new FileInfo("RerunnableScript.sql"), out errors, null, sqlDsp, forceContinueOnError);
             var statement = errors.Count == 0 ? _getFirstObjectStatement(script) : null;
