@@ -38,7 +38,7 @@ namespace RenbeDor.Reports
                 int j = 1; foreach (var i in unappliedMigrations)
                 {
                     blueprintSB.AppendLine(
-                        string.Format("<br/> <span style=\"color : black; font-weight : bold; font-family : Consolas\"> {0}. </span>  {1}", j, SecurityElement.Escape(i.GetMigrationSubPath(projectFile.Directory.FullName))).EscapeMarkdown()
+                        string.Format("<br/> <span style=\"color : black; font-weight : bold; font-family : Consolas\"> {0}. </span>  {1}", j, SecurityElement.Escape(i.GetMigrationSubPath(projectFile.Directory.FullName)).EscapeMarkdown())
                         );
                     j++;
                 }
