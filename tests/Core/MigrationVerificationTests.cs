@@ -40,6 +40,20 @@ namespace RenbeDor.Tests.Core
             }
         }
 
+        // A caller without a build log checks a few files: the validator logs nothing and throws
+        // only for a fault.
+        [Fact]
+        public void FilteredVerifyWithoutALoggerPassesValidScripts()
+        {
+            var shop = new CoreTestProject("ShopProject");
+            var filter = shop.Project.MigrationsDirectory.GetFiles("0002*.sql");
+            DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(shop.Project, null, filter);
+
+            VerifyService.VerifyProjectScripts(shop.Project, filter, null);
+
+            Assert.Equal("0002_AddCustomerEmail.sql", shop.Project.Migrations.Single().MigrationFile.Name);
+        }
+
         [Fact]
         public void CancellingANewMigrationDeletesItsScript()
         {

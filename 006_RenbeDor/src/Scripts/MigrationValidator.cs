@@ -41,7 +41,7 @@ namespace RenbeDor.Scripts
                 var strToLog = migr.Index.HasValue
                                    ? string.Format("{1}. {0}", migr.SubPath, migr.Index)
                                    : string.Format("Parsed: {0}", migr.SubPath);
-                logger.LogMessageFromText(strToLog, Microsoft.Build.Framework.MessageImportance.Low);
+                logger?.LogMessageFromText(strToLog, Microsoft.Build.Framework.MessageImportance.Low);
             }
         }
 
