@@ -181,6 +181,9 @@ namespace RenbeDor
                     }
                 }
 
+                // Waits for the async output handlers to receive the rest of the redirected output.
+                process.WaitForExit();
+
                 if (processOutput.Length > 0)
                 {
                     Log.Debug(processOutput);
