@@ -133,7 +133,7 @@ namespace RenbeDor.SqlCompare
                 // Only the first batch that matches is wrapped, and owner and name must match
                 // exactly, including case. Changes with no matching batch are skipped.
                 var objectWrapper = allInserts.FirstOrDefault(x => x.SchemaObject.SchemaIdentifier.Value.Equals(baselineChange.ObjectOwner) && x.SchemaObject.BaseIdentifier.Value.Equals(baselineChange.ObjectName));
-                if (objectWrapper == null)
+                if (objectWrapper == null || !script.Batches.Contains(objectWrapper.Batch))
                 {
                     continue;
                 }
