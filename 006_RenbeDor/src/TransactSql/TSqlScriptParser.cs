@@ -168,6 +168,13 @@ namespace RenbeDor.TransactSql
                 var parsedConditionFragment = (IfStatement)ParseScript(string.Format("IF ({0}) BEGIN PRINT 'Dummy then'; END", conditionSql), migrationFile, out errors, null, sqlDsp, forceContinueOnError).Batches.First().Statements.First();
                 // This is reached with errors only when forceContinueOnError is set, and then null
                 // is returned.
+                if (errors.Count > 0 && logger != null)
+                {
+                    foreach (var error in errors)
+                    {
+                        logger.LogWarning("", "", "", migrationFile.FullName, error.Line, error.Column, error.Line, error.Column, string.Format("Migration Condition property failed to parse ({0}). T-SQL error: {1}", conditionSql, error.Message));
+                    }
+                }
                 if (errors.Count == 0 && parsedConditionFragment != null)
                 {
                     return parsedConditionFragment.Predicate; //Predicate = BooleanExpression
