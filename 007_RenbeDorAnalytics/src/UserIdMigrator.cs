@@ -42,7 +42,7 @@ namespace RenbeDor.Analytics
         private static void WriteUsageClientUserIdIfNotPresent(string historicUserId)
         {
             using (var hklm32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
-            using (var usageClientKey = hklm32.OpenSubKey(AnalyticsRegistryConstants.UsageClientKeyPath, true))
+            using (var usageClientKey = hklm32.CreateSubKey(AnalyticsRegistryConstants.UsageClientKeyPath, true))
             {
                 WriteValueIfNotSet(usageClientKey, "featureuser", historicUserId);
             }

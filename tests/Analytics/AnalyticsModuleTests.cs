@@ -57,6 +57,40 @@ namespace RenbeDor.Tests.Analytics
                 Assert.EndsWith(" " + expected[i], lines[i]);
         }
 
+        // On a first run the usage client's key does not exist yet: starting a session creates it
+        // and copies the legacy user id into it.
+        [Fact]
+        public void StartingASessionMovesTheLegacyUserIdIntoANewUsageClientKey()
+        {
+            var userId = Guid.NewGuid();
+            using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
+            {
+                baseKey.DeleteSubKeyTree(AnalyticsRegistryConstants.UsageClientKeyPath, false);
+                using (var key = baseKey.CreateSubKey(AnalyticsRegistryConstants.RegistryKeyPath))
+                {
+                    key.SetValue(AnalyticsRegistryConstants.UserIdentifierKeyName, userId.ToString("N"));
+                    try
+                    {
+                        var builder = new ContainerBuilder();
+                        builder.RegisterModule<AnalyticsModule>();
+                        using (var container = builder.Build())
+                        {
+                            container.Resolve<IAnalyticsUsageSession>();
+                        }
+                        using (var usageClientKey = baseKey.OpenSubKey(AnalyticsRegistryConstants.UsageClientKeyPath))
+                        {
+                            Assert.Equal(userId.ToString("D"), usageClientKey?.GetValue("featureuser"));
+                        }
+                    }
+                    finally
+                    {
+                        key.DeleteValue(AnalyticsRegistryConstants.UserIdentifierKeyName, false);
+                        baseKey.DeleteSubKeyTree(AnalyticsRegistryConstants.UsageClientKeyPath, false);
+                    }
+                }
+            }
+        }
+
         // The null identifier is only a default: one registered before the module is kept.
         [Fact]
         public void ComponentIdentifierRegisteredEarlierIsKept()
