@@ -122,7 +122,7 @@ namespace RenbeDor.MsBuild
             var thread = new Thread(() => Execute(out succeeded));
             thread.Start();
             // Spins to ensure that the thread has actually started before potentially trying to join it, or performing the file check
-            while (!thread.IsAlive) Thread.Sleep(1);
+            while ((thread.ThreadState & System.Threading.ThreadState.Unstarted) != 0) Thread.Sleep(1);
             while (thread.IsAlive)
             {
                 if (_cancel || IO.File.Exists(triggerFile))
