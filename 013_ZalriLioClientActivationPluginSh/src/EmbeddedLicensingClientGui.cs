@@ -109,20 +109,22 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix
         }
 
         /// <summary>
-        /// The dialog is disposed when this method returns, including after DisplayModeless.
+        /// A modal dialog is disposed when this method returns; a modeless dialog stays open after
+        /// this method returns.
         /// </summary>
         public void ShowManagementUi(bool modal = true)
         {
-            using (var authenticationDialog = m_AuthenticationDialogFactory.CreateAuthenticationDialog())
+            var authenticationDialog = m_AuthenticationDialogFactory.CreateAuthenticationDialog();
+            if (modal)
             {
-                if (modal)
+                using (authenticationDialog)
                 {
                     authenticationDialog.DisplayModal();
                 }
-                else
-                {
-                    authenticationDialog.DisplayModeless();
-                }
+            }
+            else
+            {
+                authenticationDialog.DisplayModeless();
             }
         }
 
