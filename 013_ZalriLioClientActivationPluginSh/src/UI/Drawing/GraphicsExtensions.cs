@@ -107,8 +107,8 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Drawing
             else
             {
                 var diameter = cornerRadius*2.0F;
-                // The arc size is scaled by the DPI factors, but the X and Y offsets below use the
-                // unscaled diameter.
+                // The arc size is scaled by the DPI factors, and the X and Y offsets below use the
+                // same scaled size.
                 var width = diameter*GraphicsInspector.GetHorizontalDpiAwareScaling(graphics);
                 var height = diameter*GraphicsInspector.GetVerticalDpiAwareScaling(graphics);
                 var arcSize = new SizeF(width, height);
@@ -118,11 +118,11 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Drawing
                 graphicsPath.AddArc(arc, 180, 90);
 
                 // top right arc
-                arc.X = bounds.Right - diameter;
+                arc.X = bounds.Right - width;
                 graphicsPath.AddArc(arc, 270, 90);
 
                 // bottom right arc
-                arc.Y = bounds.Bottom - diameter;
+                arc.Y = bounds.Bottom - height;
                 graphicsPath.AddArc(arc, 0, 90);
 
                 // bottom left arc
