@@ -1,4 +1,4 @@
-// Stand-in for the maker's engine types that 014's Project and its sources use: data sources, selections, table events, backup settings and logging.
+// Stand-in for the maker's engine types that ZalriLio.SQLCompare.Engine's Project and its sources use: data sources, selections, table events, backup settings and logging.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -324,7 +324,7 @@ namespace ZalriLio.SQLCompare.Engine.UIProject.UIProject
 
 namespace ZalriLio.SQLCompare.Engine.Settings
 {
-	// The engine's settings namespace: 014's Project imports it without naming a type from it.
+	// The engine's settings namespace: ZalriLio.SQLCompare.Engine's Project imports it without naming a type from it.
 	internal static class SettingsNamespace
 	{
 	}
@@ -332,7 +332,7 @@ namespace ZalriLio.SQLCompare.Engine.Settings
 
 namespace ZalriLio.SQLCompare.Engine.ReadFromFolder.Cache
 {
-	// The engine's script-folder cache namespace: 010's SqlCompareDatabase imports it without naming a type from it.
+	// The engine's script-folder cache namespace: RenbeDor.Comparison.SqlCompare's SqlCompareDatabase imports it without naming a type from it.
 	internal static class CacheNamespace
 	{
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the maker's ZalriLio.Shared.SQL: data sources, connection properties and the backup enums 014 uses.
+// Stand-in for the maker's ZalriLio.Shared.SQL: data sources, connection properties and the backup enums ZalriLio.SQLCompare.Engine uses.
 using System.Collections.Generic;
 using ZalriLio.Shared.SQL.BackupReaderInterfaces;
 using ZalriLio.Shared.Utils.IO.Serialization;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's ZalriLio.Shared.Utils (attributes, progress events, MirrorFile) that 014 and the engine stand-in use.
+// Stand-in for the maker's ZalriLio.Shared.Utils (attributes, progress events, MirrorFile) that ZalriLio.SQLCompare.Engine and the engine stand-in use.
 using System;
 using System.IO;
 using System.Text;

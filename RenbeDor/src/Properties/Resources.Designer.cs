@@ -14,7 +14,7 @@ namespace RenbeDor.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
-    // Public, because 011 (RenbeDor.MsBuild) reads the cancellation messages from it.
+    // Public, because RenbeDor.MsBuild reads the cancellation messages from it.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
