@@ -14,10 +14,10 @@ namespace RenbeDor.Analytics
 
         private static string ReadStringValue(string keyName)
         {
-            // Despite the variable name this opens the current user hive, in the 32-bit view, so
-            // the path resolves the same way from 32- and 64-bit processes.
-            using (var hklm32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
-            using (var rrKey = hklm32.OpenSubKey(AnalyticsRegistryConstants.RegistryKeyPath, false))
+            // Opens the current user hive in the 32-bit view, so the path resolves the same way
+            // from 32- and 64-bit processes.
+            using (var hkcu32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
+            using (var rrKey = hkcu32.OpenSubKey(AnalyticsRegistryConstants.RegistryKeyPath, false))
             {
                 return rrKey?.GetValue(keyName) as string;
             }

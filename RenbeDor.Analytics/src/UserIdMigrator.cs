@@ -13,8 +13,8 @@ namespace RenbeDor.Analytics
         {
             try
             {
-                using (var hklm32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
-                using (var foundryPortableKey = hklm32.OpenSubKey(AnalyticsRegistryConstants.RegistryKeyPath, false))
+                using (var hkcu32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
+                using (var foundryPortableKey = hkcu32.OpenSubKey(AnalyticsRegistryConstants.RegistryKeyPath, false))
                 {
                     var historicUserId = foundryPortableKey?.GetValue(AnalyticsRegistryConstants.UserIdentifierKeyName, false) as string;
                     if (historicUserId == null)
@@ -41,8 +41,8 @@ namespace RenbeDor.Analytics
 
         private static void WriteUsageClientUserIdIfNotPresent(string historicUserId)
         {
-            using (var hklm32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
-            using (var usageClientKey = hklm32.CreateSubKey(AnalyticsRegistryConstants.UsageClientKeyPath, true))
+            using (var hkcu32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
+            using (var usageClientKey = hkcu32.CreateSubKey(AnalyticsRegistryConstants.UsageClientKeyPath, true))
             {
                 WriteValueIfNotSet(usageClientKey, "featureuser", historicUserId);
             }
