@@ -86,15 +86,12 @@ namespace RenbeDor.MsBuild.Implementation
                 BuildSettingsMapper.MapMsBuildSettingsToProject(ProjectInstanceProvider.GetProjectInstance(_buildEngine), databaseProject.Settings);
                 databaseProject.Settings.DatabasePackageVersion = _dbBuildTaskRequest.DatabasePackageVersion;
 
-				string errorMessage;
 							
                 // Baselining programmable objects without also baselining migrations is rejected
                 // before the licence check.
                 if (databaseProject.Settings.BaselineAllDeployChangesMigrations && !databaseProject.Settings.HasUserAskedForBaseline)
                 {
-					errorMessage = string.Format("Baseline configuration error: If you opt to baseline your programmable objects,\r\nyou must also baseline your incremental migrations. This can be configured within Project Settings.");
-					
-					return BuildFailed(errorMessage);
+					return BuildFailed("Baseline configuration error: If you opt to baseline your programmable objects,\r\nyou must also baseline your incremental migrations. This can be configured within Project Settings.");
                 }
 
                 if (!_sentry.GrantsAccess())
@@ -174,7 +171,7 @@ namespace RenbeDor.MsBuild.Implementation
                     _log.LogVerbose("Deploying to shadow database");
 
                     string message;
-                    if (!_logPendingChanges(databaseProject, out message)) {
+                    if (!_deployToShadowDatabase(databaseProject, out message)) {
                         return BuildFailed(message);
                     }
 
@@ -224,7 +221,7 @@ namespace RenbeDor.MsBuild.Implementation
         /// <param name="databaseProject"></param>
         /// <param name="message"></param>
         /// <returns></returns>
-        private bool _logPendingChanges(IDatabaseProject databaseProject, out string message)
+        private bool _deployToShadowDatabase(IDatabaseProject databaseProject, out string message)
         {
             try
             {

@@ -15,7 +15,7 @@ namespace RenbeDor.MsBuild.Performers
     using IO = System.IO;
 
     /// <summary>
-    /// Builds through the build implementation, given its request as the old DBBuildTask made it.
+    /// Builds through the build implementation, given a DBBuildTaskRequest built from the task request.
     /// After a build validated on the shadow database, the shadow's schema snapshot is written as
     /// the snapshot package.
     /// </summary>
@@ -39,7 +39,7 @@ namespace RenbeDor.MsBuild.Performers
 
         public BuildTaskResult Execute(BuildTaskRequest request, CancellationToken cancellationToken)
         {
-            var task = new DBBuildTaskRequest
+            var dbBuildTaskRequest = new DBBuildTaskRequest
             {
                 ProjectFolder = request.ProjectFolder,
                 ShowDacPacDeprecatedWarning = request.ShowDacPacDeprecatedWarning,
@@ -57,7 +57,7 @@ namespace RenbeDor.MsBuild.Performers
 
             var settings = request.DatabaseProject.Settings;
             var sentry = _scope.Resolve<ISentry>(new NamedParameter("BuildingInsideVisualStudio", settings.BuildingInsideVisualStudio));
-            var result = new DBBuildTask(_buildEngine, new TaskLoggingHelperWrapper(_log), _furReporterFactory, sentry, task).Execute();
+            var result = new DBBuildTask(_buildEngine, new TaskLoggingHelperWrapper(_log), _furReporterFactory, sentry, dbBuildTaskRequest).Execute();
 
             var outputFiles = (result.OutputFileWrites ?? new ITaskItem[0]).Select(x => x.ItemSpec).ToList();
             var shadowDeployed = request.DatabaseProject.ShadowDatabaseProperties != null && !(settings.BuildingInsideVisualStudio && settings.BuildOptionSkipShadowDeployVS);

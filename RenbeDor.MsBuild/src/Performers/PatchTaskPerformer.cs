@@ -280,15 +280,15 @@ namespace RenbeDor.MsBuild.Performers
             var deployPreviewFile = new IO.FileInfo(IO.Path.Combine(outputDir.FullName, DeployPreviewReportFileName));
             var deploySummaryFile = new IO.FileInfo(IO.Path.Combine(outputDir.FullName, DeployPreviewSummaryFileName));
             // The OctoPack nuspec is optional, and null is passed through when it is not set.
-            var octoPackSettingsFile = OctoPackNuSpecFilePath != null ? new IO.FileInfo(OctoPackNuSpecFilePath) : null;
+            var octoPackNuSpecFile = OctoPackNuSpecFilePath != null ? new IO.FileInfo(OctoPackNuSpecFilePath) : null;
 
             LogVerbose($"DeployPreviewFile: {deployPreviewFile.FullName}");
             LogVerbose($"DeploySummaryFile: {deploySummaryFile.FullName}");
-            LogVerbose($"OctoPackNuSpecFile: {octoPackSettingsFile?.FullName}");
+            LogVerbose($"OctoPackNuSpecFile: {octoPackNuSpecFile?.FullName}");
 
             DeployPreviewReportGenerator.GenerateDeployPreview(
                 databaseProject: databaseProject,
-                octopusNuSpecFile: octoPackSettingsFile,
+                octopusNuSpecFile: octoPackNuSpecFile,
                 reportOutputFile: deployPreviewFile,
                 deploySummaryOutputFile: deploySummaryFile,
                 scriptFile: outputScriptPath,

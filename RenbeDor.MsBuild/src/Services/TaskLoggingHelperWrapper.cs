@@ -102,8 +102,7 @@ namespace RenbeDor.MsBuild.Services
 
             // A null filePath becomes a single space, the same placeholder the other Error
             // overloads use.
-            var messageString = (filePath ?? " ");
-            Error(messageString, messageWithException);
+            Error(filePath ?? " ", messageWithException);
             Log4NetLogger.Error(message, e);
         }
     }
