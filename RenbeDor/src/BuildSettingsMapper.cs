@@ -23,13 +23,13 @@ namespace RenbeDor
 
             foreach (var field in fields)
             {
-                var evaluatedValue = msbuildProj.GetProperty(field.Name);
+                var property = msbuildProj.GetProperty(field.Name);
                 // A defined property takes precedence over items of the same name.
-                if (evaluatedValue != null)
+                if (property != null)
                 {
                     _mapPropertyToProjectSetting(
                         settings,
-                        evaluatedValue.EvaluatedValue,
+                        property.EvaluatedValue,
                         field);
                 }
                 else
@@ -56,12 +56,12 @@ namespace RenbeDor
 
             foreach (var field in fields)
             {
-                var evaluatedValue = projectInstance.GetProperty(field.Name);
-                if (evaluatedValue != null)
+                var property = projectInstance.GetProperty(field.Name);
+                if (property != null)
                 {
                     _mapPropertyToProjectSetting(
                         settings,
-                        evaluatedValue.EvaluatedValue,
+                        property.EvaluatedValue,
                         field);
                 }
                 else

@@ -6,6 +6,7 @@ using log4net;
 using Microsoft.Build.Evaluation;
 using RenbeDor.Connections;
 using RenbeDor.Entities;
+using RenbeDor.Filesystem;
 using RenbeDor.Migrations;
 
 namespace RenbeDor
@@ -42,14 +43,12 @@ namespace RenbeDor
 
             log.Debug("Creating Database Project for Folder '" + projectFolder.FullName + "'");
 
-            DatabaseProject databaseProject = new DatabaseProject(projectFolder, targetDatabaseName, sandboxDatabaseProperties, shadowDatabaseProperties, sqlDsp, collation);
-
-            return databaseProject;
+            return new DatabaseProject(projectFolder, targetDatabaseName, sandboxDatabaseProperties, shadowDatabaseProperties, sqlDsp, collation);
         }
 
 		public static DatabaseProject CreateDatabaseProjectFromVsProj(IFileInfo projectFile, IConnProperties sandboxDatabaseProperties, IConnProperties shadowDatabaseProperties, SqlDSP sqlDsp, DatabaseProjectSettings settings, IEnumerable<FileInfo> fileFilter = null, bool fixMetadata = false)
         {
-            string projectFolderPath = Path.Combine(projectFile.Directory.FullName, "Foo");
+            string projectFolderPath = Path.Combine(projectFile.Directory.FullName, SchemaObjectDirectoryProvider.DeclarationSubFolderName);
             DirectoryInfo projectFolder = new DirectoryInfo(projectFolderPath);
 
             // Without a sandbox connection, "DummyTargetDatabase" is used as the target name. The
@@ -67,13 +66,11 @@ namespace RenbeDor
 
         public static DatabaseProject GetDisconnectedProjectFromMSBuildEvaluation(Project msbuildProj)
         {
-            var deployment = BuildSettingsMapper.MapMsBuildSettingsToProject(msbuildProj);
+            var settings = BuildSettingsMapper.MapMsBuildSettingsToProject(msbuildProj);
 
             // This project has no connections. The platform is fixed at Sql120 and there is no
             // file filter.
-            DatabaseProject dbProject = CreateDatabaseProjectFromVsProj(new FileInfoWrapper(new FileInfo(msbuildProj.FullPath)), null, null, SqlDSP.Sql120, deployment, null);
-
-            return dbProject;
+            return CreateDatabaseProjectFromVsProj(new FileInfoWrapper(new FileInfo(msbuildProj.FullPath)), null, null, SqlDSP.Sql120, settings, null);
         }
 
     }

@@ -191,11 +191,9 @@ namespace RenbeDor
             var containingVersion = this.ContainingVersion;
             var scriptFilename = this._GetScriptFilename(useSemver);
 
-            var statement = MigrationLogStatementGenerator.CreateMigrationLogInsertStatement(
+            return MigrationLogStatementGenerator.CreateMigrationLogInsertStatement(
                 migrationLogSchemaName, migrationLogTableName, sqlDsp, deployed, migrationCondition, markAsImported, migrationId,
                 checksum, scriptFilename, containingVersion);
-
-            return statement;
         }
 
         public void MoveScriptToDirectory(DirectoryInfo newDir)

@@ -28,9 +28,7 @@ namespace RenbeDor
 
             if (projectInstanceField == null) throw new Exception("Could not extract projectInstance from " + typeOfTargetBuilderCallback.FullName);
 
-            var projectInstance = (ProjectInstance)projectInstanceField.GetValue(targetBuilderCallback);
-
-            return projectInstance;
+            return (ProjectInstance)projectInstanceField.GetValue(targetBuilderCallback);
         }
     }
 }

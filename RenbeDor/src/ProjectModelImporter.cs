@@ -50,7 +50,7 @@ namespace RenbeDor
 			progressReporterWrapper.ProgressReporter.CurrentStatus = "Marking programmable objects as deployed in Sandbox database...";
 			var migrationVersions = MigrationLogHelpers.GetMigrationVersions(databaseProject, databaseProject.SandboxDatabaseProperties);
 
-			string writeScriptToString;
+			string insertStatementsScript;
 			using (var sw = new StringWriter())
 			{
 				var sqlScriptGenerator = ScriptGeneratorFactory.GetSqlScriptGeneratorWithOptions(databaseProject.SqlDSP);
@@ -59,21 +59,21 @@ namespace RenbeDor
 				{
 					sqlScriptGenerator.GenerateScript(insertStatement, sw);
 				}
-				writeScriptToString = sw.ToString();
+				insertStatementsScript = sw.ToString();
 			}
 
-			var terminator = TSqlWriter.WriteFragmentToString(TSqlStatementFactory.CreateUseStatement("$(DatabaseName)", true), databaseProject.SqlDSP);
-			var writeScriptToString1 =
+			var useStatement = TSqlWriter.WriteFragmentToString(TSqlStatementFactory.CreateUseStatement("$(DatabaseName)", true), databaseProject.SqlDSP);
+			var migrationLogScript =
 				TSqlWriter.WriteScriptToString(MigrationLogScriptFactory.CreateScript(databaseProject.Settings, databaseProject.SqlDSP), databaseProject.SqlDSP);
 
-			var fragment = SetVarStatementFactory.CreateSetVarStatements(databaseProject.TargetDatabaseName, databaseProject.SandboxDatabaseProperties,
+			var setVarStatements = SetVarStatementFactory.CreateSetVarStatements(databaseProject.TargetDatabaseName, databaseProject.SandboxDatabaseProperties,
 				databaseProject.Settings, true, databaseProject.ProjectFolder.FullName);
 			// Defines PackageVersion as empty so that any $(PackageVersion) reference in the
 			// script resolves.
-			fragment += Environment.NewLine + ":setvar PackageVersion \"\"";
+			setVarStatements += Environment.NewLine + ":setvar PackageVersion \"\"";
 			// Order matters. The setvar lines define $(DatabaseName) before the USE statement, and
 			// the migration log script precedes the inserts into it.
-			var combined = string.Join(Environment.NewLine, fragment, terminator, writeScriptToString1, writeScriptToString);
+			var combined = string.Join(Environment.NewLine, setVarStatements, useStatement, migrationLogScript, insertStatementsScript);
 			databaseProject.SandboxDatabaseProperties.ExecuteSqlCmdScript(combined);
 		}
 

@@ -22,11 +22,10 @@ namespace RenbeDor
         /// </summary>
         public static DeployType GetDeployTypeForShadow(IDatabaseProject databaseProject, IEnumerable<Migration> baseline)
         {
-            var projectMigrationsOriginal = databaseProject.Migrations;
             var settings = databaseProject.Settings;
             var shadow = databaseProject.ShadowDatabaseProperties;
 
-            var projectMigrations = projectMigrationsOriginal;
+            var projectMigrations = databaseProject.Migrations;
 
             // With a baseline given, only project migrations whose ids appear in it are
             // considered, and every count below uses this filtered list.
