@@ -52,10 +52,10 @@ namespace RenbeDor.Reports
                     return false;
                 }
 
-                IEnumerable<Migration> pending, deployed, deployAttempted;
-                // deployAttempted is used below to find DeployChanges migrations that are still
-                // pending.
-                var baselineSource = BaselineStatusProvider.GetBaselineForTargetDatabase(databaseProject.Migrations, databaseProject, databaseProject.SandboxDatabaseProperties, out pending, out deployed, out deployAttempted);
+                IEnumerable<Migration> baselineMigrations, unbaselinedMigrations, unappliedMigrations;
+                // unappliedMigrations is used below to find DeployChanges migrations that are
+                // still pending.
+                var baselineSource = BaselineStatusProvider.GetBaselineForTargetDatabase(databaseProject.Migrations, databaseProject, databaseProject.SandboxDatabaseProperties, out baselineMigrations, out unbaselinedMigrations, out unappliedMigrations);
 
                 string scenarioString = String.Empty;
                 // Only Tip and LastDeployed go ahead. None, Unknown and any other value stop the
@@ -99,7 +99,7 @@ namespace RenbeDor.Reports
                 var driftCorrectionPredicate = pendingChanges.Where(x => x.RevertAction != ChangeAction.None && x.Source == ChangeTarget.Sandbox);
 
                 //START: Check for programmable objects deployed outside of RenbeDor
-                var pendingProgrammableObjectMigrations = deployAttempted.Where(migr => migr.MigrationType == MigrationType.DeployChanges);
+                var pendingProgrammableObjectMigrations = unappliedMigrations.Where(migr => migr.MigrationType == MigrationType.DeployChanges);
                 // While DeployChanges migrations are pending, objects under DeployChanges control
                 // are left out of correction until those migrations are deployed, as the warning
                 // tells the user.
@@ -201,13 +201,13 @@ namespace RenbeDor.Reports
                         stream.WriteLine("");
                         stream.WriteLine("--======================================================================================================================");
                         stream.WriteLine("");
-                        stream.WriteLine(string.Format(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("NEW INCREMENTAL MIGRATION", 34)).Trim());
+                        stream.WriteLine(string.Format(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("NEW INCREMENTAL MIGRATION", MigrationConstants.SCRIPT_COMMENT_LABEL_WIDTH)).Trim());
 
                         stream.WriteLine("-- DESCRIPTION: The following code performs the opposite of the above statements: it preserves the changes\r\n--              made to the target database instead of reverting them."
-                            , ((FileSystemInfo)scriptToSave.MigrationFile).Name);
+                            , scriptToSave.MigrationFile.Name);
 
                         stream.WriteLine("-- HOW TO USE:  Paste the following into a new migration to import changes."
-                            , ((FileSystemInfo)scriptToSave.MigrationFile).Name);
+                            , scriptToSave.MigrationFile.Name);
 
                         // The import migration is wrapped in a block comment, so running the
                         // re-sync script never executes it.

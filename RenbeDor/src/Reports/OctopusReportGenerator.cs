@@ -84,20 +84,20 @@ namespace RenbeDor.Reports
                 foreach (var change in pendingChanges)
                 {
                     //START: Markdown color formatting:
-                    var atomAction = (change.MayCauseDataLoss || change.Action == ChangeAction.DeleteFromProject) ? "red"
+                    var actionColor = (change.MayCauseDataLoss || change.Action == ChangeAction.DeleteFromProject) ? "red"
                                    : (change.Action == default(ChangeAction)) ? "green"
                                    : "black";
 
                     // "<<" marks DeleteFromProject, ">>" the default action, and "<>" any other
                     // action.
-                    var atomActionString = (change.Action == ChangeAction.DeleteFromProject) ? "<<"
+                    var actionSymbol = (change.Action == ChangeAction.DeleteFromProject) ? "<<"
                                     : (change.Action == default(ChangeAction)) ? ">>"
                                     : "<>";
 
                     var optionalObjectTypeString = includeObjectType ? string.Format("*({0})*", change.ObjectType.EscapeMarkdown()) : "";
                     previewStr.AppendLine(string.Format
                                          ("<br/> <span style=\"color : {0}; font-weight : bold; font-family : Consolas\"> {1} </span> {2} {3}"
-                                         , atomAction, atomActionString.EscapeMarkdown(), optionalObjectTypeString, change.QualifiedObjectName.EscapeMarkdown()));
+                                         , actionColor, actionSymbol.EscapeMarkdown(), optionalObjectTypeString, change.QualifiedObjectName.EscapeMarkdown()));
                     //END
                 }
             }

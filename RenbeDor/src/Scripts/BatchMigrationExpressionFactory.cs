@@ -28,12 +28,12 @@ namespace RenbeDor.Scripts
 
         public static TSqlBatch CreateSetPredicateSqlBatch()
         {
-            var xaOff = new PredicateSetStatement {Options = SetOptions.ImplicitTransactions | SetOptions.NumericRoundAbort, IsOn = false};
+            var setOptionsOff = new PredicateSetStatement {Options = SetOptions.ImplicitTransactions | SetOptions.NumericRoundAbort, IsOn = false};
 
             // Together with the OFF options above, this matches the SET options SQL Server
             // requires for indexed views and indexes on computed columns. NOCOUNT also suppresses
             // row-count messages.
-            var xaOn = new PredicateSetStatement
+            var setOptionsOn = new PredicateSetStatement
                 {
                     Options = SetOptions.AnsiNulls |
                                 SetOptions.AnsiPadding |
@@ -46,8 +46,8 @@ namespace RenbeDor.Scripts
                 };
 
             var preScript = new TSqlBatch();
-            preScript.Statements.Add(xaOff);
-            preScript.Statements.Add(xaOn);
+            preScript.Statements.Add(setOptionsOff);
+            preScript.Statements.Add(setOptionsOn);
 
             return preScript;
         }

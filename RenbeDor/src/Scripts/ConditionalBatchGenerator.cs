@@ -166,9 +166,7 @@ namespace RenbeDor.Scripts
             // Statement texts are joined as returned, with nothing added between them.
             foreach (var statement in ts.Statements)
             {
-                string s = StatementToLiteralSqlConvertor.GetLiteralSqlForStatement(statement);
-
-                sb.Append(s);
+                sb.Append(StatementToLiteralSqlConvertor.GetLiteralSqlForStatement(statement));
             }
 
             return sb.ToString();

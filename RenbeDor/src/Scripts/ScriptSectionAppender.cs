@@ -11,7 +11,7 @@ namespace RenbeDor.Scripts
         public static void WriteIncrementalMigrationHeader(StreamWriter tw)
         {
             // The heading is padded to width 34 and placed into the SqlRegionComment template.
-            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("INCREMENTAL MIGRATIONS", 34));
+            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("INCREMENTAL MIGRATIONS", Reports.MigrationConstants.SCRIPT_COMMENT_LABEL_WIDTH));
         }
 
         public static void WriteFooter(StreamWriter tw)
@@ -27,24 +27,24 @@ namespace RenbeDor.Scripts
 
         public static void WritePostDeploymentScripts(IDatabaseProject databaseProject, TaskLoggingHelper logger, StreamWriter tw, bool canChangeDatabase)
         {
-            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("POST-DEPLOYMENT SCRIPTS", 34));
+            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("POST-DEPLOYMENT SCRIPTS", Reports.MigrationConstants.SCRIPT_COMMENT_LABEL_WIDTH));
             // Only the post-deployment header gets a blank line after it.
             tw.WriteLine();
 
             var scripts = MigrationScriptFileHelpers.GetScriptsFromProjectSubfolder(databaseProject.Settings.GetPostDeploymentSubFolder(databaseProject.ProjectRootFolder).FullName);
             // Post-deployment scripts pass canChangeDatabase through, while pre-deployment scripts
             // always pass false.
-            var postDeploymentScripts = MigrationScriptCombiner.CombineRawScripts(scripts, databaseProject.ProjectRootFolder, "Post-Deployment Script", logger, 120, databaseProject.SqlDSP, canChangeDatabase, databaseProject.Settings.BuildOptionLogDeploymentScriptsWithHighPriority);
+            var postDeploymentScripts = MigrationScriptCombiner.CombineRawScripts(scripts, databaseProject.ProjectRootFolder, "Post-Deployment Script", logger, Reports.MigrationConstants.SCRIPT_COMMENT_TOTAL_WIDTH, databaseProject.SqlDSP, canChangeDatabase, databaseProject.Settings.BuildOptionLogDeploymentScriptsWithHighPriority);
 
             tw.WriteLine(postDeploymentScripts);
         }
 
         public static void WritePreDeployScripts(IDatabaseProject databaseProject, TaskLoggingHelper logger, StreamWriter tw)
         {
-            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("PRE-DEPLOYMENT SCRIPTS", 34));
+            tw.WriteLine(Resources.SqlRegionComment, TSqlStringHelpers.PadBoth("PRE-DEPLOYMENT SCRIPTS", Reports.MigrationConstants.SCRIPT_COMMENT_LABEL_WIDTH));
 
             var scripts = MigrationScriptFileHelpers.GetScriptsFromProjectSubfolder(databaseProject.Settings.GetPreDeploymentSubFolder(databaseProject.ProjectRootFolder).FullName);
-            var preDeploymentScripts = MigrationScriptCombiner.CombineRawScripts(scripts, databaseProject.ProjectRootFolder, "Pre-Deployment Script", logger, 120, databaseProject.SqlDSP, false, databaseProject.Settings.BuildOptionLogDeploymentScriptsWithHighPriority);
+            var preDeploymentScripts = MigrationScriptCombiner.CombineRawScripts(scripts, databaseProject.ProjectRootFolder, "Pre-Deployment Script", logger, Reports.MigrationConstants.SCRIPT_COMMENT_TOTAL_WIDTH, databaseProject.SqlDSP, false, databaseProject.Settings.BuildOptionLogDeploymentScriptsWithHighPriority);
 
             tw.WriteLine(preDeploymentScripts);
         }

@@ -23,19 +23,19 @@ namespace RenbeDor.SqlCompare
         /// Wrapping runs before the SET batch is dropped, so a leading batch that got wrapped now
         /// starts with an IF and is kept.
         /// </summary>
-        public static void ReformatSql(FileInfo projectFile, SqlDSP sqlDsp, IEnumerable<PendingChange> baselineChanges, string prefixText, string suffixText, ILog log)
+        public static void ReformatSql(FileInfo scriptFile, SqlDSP sqlDsp, IEnumerable<PendingChange> baselineChanges, string prefixText, string suffixText, ILog log)
         {
             TSqlScript script;
-            using (var projectFileReader = new StreamReader(projectFile.FullName))
+            using (var scriptFileReader = new StreamReader(scriptFile.FullName))
             {
                 try
                 {
-                    log.Debug($"Parsing data sync script for any objects requiring a baseline check '{projectFile.Name}'...");
-                    script = TSqlScriptParser.ParseScriptFragment(projectFileReader, sqlDsp);
+                    log.Debug($"Parsing data sync script for any objects requiring a baseline check '{scriptFile.Name}'...");
+                    script = TSqlScriptParser.ParseScriptFragment(scriptFileReader, sqlDsp);
                 }
                 finally
                 {
-                    projectFileReader.Close();
+                    scriptFileReader.Close();
                 }
             }
 
@@ -53,7 +53,7 @@ namespace RenbeDor.SqlCompare
             // the script body.
             script = TSqlScriptParser.ParseScriptFragment(new StringReader(scriptString), sqlDsp);
 
-            TSqlWriter.WriteFragmentToFile(script, projectFile);
+            TSqlWriter.WriteFragmentToFile(script, scriptFile);
         }
 
         static void _removeFirstBatchIfSetStatements(ref TSqlScript script)
@@ -99,7 +99,7 @@ namespace RenbeDor.SqlCompare
                 .Concat(script.Batches
                                 .SelectMany(b => b.Statements, (b, s) => new { b, s })
                                 .Where(a => a.s as SetIdentityInsertStatement != null
-                                            && ((SetOnOffStatement)(a.s as SetIdentityInsertStatement)).IsOn)
+                                            && (a.s as SetIdentityInsertStatement).IsOn)
                                 .Select(a => new { Batch = a.b, SchemaObject = ((SetIdentityInsertStatement)a.s).Table })).ToList();
             }
 

@@ -151,7 +151,7 @@ namespace RenbeDor.SqlCompare
             _setOption(ref options, ComparisonOptions.DecryptPost2KEncryptedObjects, settings.SyncOptionDecryptEncryptedObjects);
             _setOption(ref options, ComparisonOptions.UseCompatibilityLevel, settings.SyncOptionUseCompatibilityLevel);
 
-            // it's better to let the T-SQL do the hard work on constraints; even on Azure, see #914
+            // it's better to let the T-SQL do the hard work on constraints; even on Azure
             _setOption(ref options, ComparisonOptions.IgnoreConstraintNames, false);
 
             // dont change this or lots of inconsitences will appear

@@ -13,8 +13,8 @@ namespace RenbeDor.SqlCompare
         /// </summary>
         public static IEnumerable<IDependencyRuleViolation> FindRuleViolations(this IDatabase database, IDependencyRule rule)
         {
-            var dependsOnRelationships = database.GetObjectMap();
-            var lookup = DependencyProvider.GetDependsOnRelationships(database, dependsOnRelationships);
+            var topLevelObjectMap = database.GetObjectMap();
+            var lookup = DependencyProvider.GetDependsOnRelationships(database, topLevelObjectMap);
 
             foreach (var group in lookup)
             {

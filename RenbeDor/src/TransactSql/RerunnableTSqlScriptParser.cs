@@ -74,10 +74,9 @@ namespace RenbeDor.TransactSql
 
             // Statements are flattened across batches in order. The result can come from a later
             // batch when earlier batches hold only SET predicate statements.
-            var foundStatement = script.Batches.SelectMany(
+            return script.Batches.SelectMany(
                 c => c.Statements, (c, y) => new { c, y }).Where(a => !(a.y is PredicateSetStatement)).
                  Select(a => a.y).FirstOrDefault();
-            return foundStatement;
         }
     }
 }

@@ -65,12 +65,12 @@ namespace RenbeDor.TransactSql
         public static IfStatement CreateTranCountIfStmt()
         {
             var tranCountIfStatement = new IfStatement();
-            var tranCountBtn = new BooleanComparisonExpression();
-            tranCountBtn.ComparisonType = BooleanComparisonType.GreaterThan;
+            var tranCountPredicate = new BooleanComparisonExpression();
+            tranCountPredicate.ComparisonType = BooleanComparisonType.GreaterThan;
             // The name keeps its @@ prefix because it is emitted exactly as given.
-            tranCountBtn.FirstExpression = CreateVariableReference("@@TRANCOUNT");
-            tranCountBtn.SecondExpression = CreateIntegerLiteral(0);
-            tranCountIfStatement.Predicate = tranCountBtn;
+            tranCountPredicate.FirstExpression = CreateVariableReference("@@TRANCOUNT");
+            tranCountPredicate.SecondExpression = CreateIntegerLiteral(0);
+            tranCountIfStatement.Predicate = tranCountPredicate;
             return tranCountIfStatement;
         }
         /// <summary>
