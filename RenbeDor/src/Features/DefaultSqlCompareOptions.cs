@@ -34,10 +34,10 @@ namespace RenbeDor.Features
         /// </summary>
         public static bool DefaultFor(IComparisonOptions option)
         {
-            bool shouldUseDefault;
+            bool overrideValue;
 
-            if (Overrides.TryGetValue(option, out shouldUseDefault))
-                return shouldUseDefault;
+            if (Overrides.TryGetValue(option, out overrideValue))
+                return overrideValue;
 
             return Constants.Default.Contains(option);
         }

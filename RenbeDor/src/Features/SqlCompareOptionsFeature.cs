@@ -18,7 +18,7 @@ namespace RenbeDor.Features
         /// IsEnabled and Disable walk this table, so an option added here is both detected and
         /// reset.
         /// </summary>
-        private static readonly IDictionary<IComparisonOptions, string> defaultValues =
+        private static readonly IDictionary<IComparisonOptions, string> optionSettingKeys =
             new Dictionary<IComparisonOptions, string>()
             {
                 {ComparisonOptions.IgnoreExtendedProperties, "SyncOptionIgnoreExtendedProperties"},
@@ -86,7 +86,7 @@ namespace RenbeDor.Features
         {
             // Any stops at the first non-default option, so the remaining keys are not read once
             // one is found.
-            get { return defaultValues.Any(IsNotDefault); }
+            get { return optionSettingKeys.Any(IsNotDefault); }
         }
         
         /// <summary>
@@ -109,7 +109,7 @@ namespace RenbeDor.Features
         /// </summary>
         public void Disable()
         {
-            foreach (var kvp in defaultValues)
+            foreach (var kvp in optionSettingKeys)
             {
                 var defaultValue = DefaultSqlCompareOptions.DefaultFor(kvp.Key);
                 var actualValue = _storage.GetBoolean(kvp.Value);

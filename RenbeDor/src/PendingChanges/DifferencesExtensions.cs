@@ -22,15 +22,12 @@ namespace RenbeDor.PendingChanges
             // SingleOrDefault gives null when nothing matches and throws if more than one
             // difference has the same type and name. The type is compared as
             // ObjectType.ToString(), for example "Table".
-            IDatabaseDifference diff =
-                differences.SingleOrDefault(
+            return differences.SingleOrDefault(
                     dbObject => dbObject.ObjectType
                                         .ToString()
                                         .Equals(objectType, StringComparison.InvariantCultureIgnoreCase)
                                 &&
                                 dbObject.Name.Equals(sqlQualifiedObjectName, StringComparison.InvariantCultureIgnoreCase));
-
-            return diff;
         }
     }
 }

@@ -33,10 +33,10 @@ namespace RenbeDor.PendingChanges
         {
             // When actionable changes come from both Project and Sandbox, the method leaves all
             // selections as they are.
-            var hasSource = pendingChanges.Any(x => x.Action != ChangeAction.None && x.Source == ChangeTarget.Project);
-            var projectHasSource = pendingChanges.Any(x => x.Action != ChangeAction.None && x.Source == ChangeTarget.Sandbox);
+            var hasProjectChanges = pendingChanges.Any(x => x.Action != ChangeAction.None && x.Source == ChangeTarget.Project);
+            var hasSandboxChanges = pendingChanges.Any(x => x.Action != ChangeAction.None && x.Source == ChangeTarget.Sandbox);
 
-            if (hasSource && projectHasSource)
+            if (hasProjectChanges && hasSandboxChanges)
                 return;
 
             // Changes with Action None keep their current Selected value.

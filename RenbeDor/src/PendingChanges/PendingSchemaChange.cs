@@ -22,13 +22,13 @@ namespace RenbeDor.PendingChanges
         {
             // The object is scripted on every read, and the internal setters ignore assigned
             // values.
-            get { return ((ITSqlObject)SyncObject.ObjectIn1).ScriptObject(Options).ToString(); }
+            get { return SyncObject.ObjectIn1.ScriptObject(Options).ToString(); }
             internal set { }
         }
 
         public override string DestinationSql
         {
-            get { return ((ITSqlObject)SyncObject.ObjectIn2).ScriptObject(Options).ToString(); }
+            get { return SyncObject.ObjectIn2.ScriptObject(Options).ToString(); }
             internal set { }
         }
 

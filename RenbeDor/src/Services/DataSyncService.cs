@@ -36,7 +36,7 @@ namespace RenbeDor.Services
                 }
                 finally
                 {
-                    ((IDisposable)sqlProvider.Block)?.Dispose();
+                    sqlProvider.Block?.Dispose();
                 }
 
                 CompareDataScriptCleaner.CleanupSql(tempFile, sqlDsp);
@@ -46,11 +46,9 @@ namespace RenbeDor.Services
                         (schemaSyncWasPerformed ? Resources.SqlExecutionEnvironmentReset + "\r\n\r\n" : String.Empty),
                         "\r\nGO", Log);
 
-                var temp = File.ReadAllText(tempFile.FullName);
-
                 // The SQL is always appended, so calling this twice on the same file adds the
                 // script twice.
-                File.AppendAllText(migrationFile.FullName, temp);
+                File.AppendAllText(migrationFile.FullName, File.ReadAllText(tempFile.FullName));
             }
             finally
             {

@@ -45,7 +45,7 @@ namespace RenbeDor.Services
             // destination aborts the whole sync.
             if (doWritabilityCheck)
             {
-                // Redmine:30567 Handle the case that the SchemaObjects subfolder has readonly files
+                // Handle the case that the SchemaObjects subfolder has readonly files
                 if (destinationFolder.GetFiles("*.*", SearchOption.AllDirectories).Where(x => x.Attributes.HasFlag(FileAttributes.ReadOnly)).Count() != 0)
                 {
                     throw new Exception("There are one or more read-only files within your Schema Objects subfolder. This may be because the files are not checked-out for editing. Unfortunately, RenbeDor currently requires that the contents are writeable prior to synchronization.\r\n\r\nPlease Check Out all files within the Schema Objects subfolder prior to performing the Synchronize command.");
@@ -62,7 +62,7 @@ namespace RenbeDor.Services
             // anything to delete.
             FileInfo metadataFile = null;
 
-            // Redmine #36803: Create temp metadata file in the destination folder
+            // Create temp metadata file in the destination folder
             DirectoryInfo currentFolder = databaseProject.ProjectFolder;
             try
             {

@@ -55,9 +55,9 @@ namespace RenbeDor.Services
 
             progressHandler.CurrentStatus = "Getting the database high-water mark...";
             IEnumerable<Migration> baselineMigrations;
-            IEnumerable<Migration> all;
-            IEnumerable<Migration> applied;
-            var baselineSource = BaselineStatusProvider.GetBaselineForTargetDatabase(databaseProject.Migrations, databaseProject, databaseProject.SandboxDatabaseProperties, out baselineMigrations, out all, out applied);
+            IEnumerable<Migration> unbaselinedMigrations;
+            IEnumerable<Migration> unappliedMigrations;
+            var baselineSource = BaselineStatusProvider.GetBaselineForTargetDatabase(databaseProject.Migrations, databaseProject, databaseProject.SandboxDatabaseProperties, out baselineMigrations, out unbaselinedMigrations, out unappliedMigrations);
             // Unknown means no baseline could be read from the Sandbox, which is treated as a
             // database that has not been deployed.
             if (baselineSource == BaselineSource.Unknown)
@@ -193,27 +193,25 @@ namespace RenbeDor.Services
                 // Assign status event handler and register objects to compare
 
                 var db2 = ComparisonFactory.CreateDatabase();
-                var connProps = dataConnSource;
-                var connProps2 = dataConnDest;
 
                 var options = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
                 progressHandler.CurrentStatus = "Reading Sandbox system catalog...";
-                StatusEventHandler sssEh = new SharedUtilsProgressAdapter(stageProgress.StartNextStage(ProgressStage.ComparingSandboxToShadow)).StatusEventHandler;
-                db1.Status += sssEh;
+                StatusEventHandler sandboxStatusHandler = new SharedUtilsProgressAdapter(stageProgress.StartNextStage(ProgressStage.ComparingSandboxToShadow)).StatusEventHandler;
+                db1.Status += sandboxStatusHandler;
                 // When a snapshot file is given, the Sandbox side is loaded from it instead of the
                 // live connection.
                 if (sourceSnap == null)
-                    db1.RegisterForSchemaComparison(connProps, options);
+                    db1.RegisterForSchemaComparison(dataConnSource, options);
                 else
                     db1.LoadFromDisk(sourceSnap.FullName);
                 // Detached so later status events from db1 are not reported against the first
                 // stage.
-                db1.Status -= sssEh;
+                db1.Status -= sandboxStatusHandler;
                 progressHandler.CurrentStatus = "Reading Shadow system catalog...";
 
                 db2.Status += new SharedUtilsProgressAdapter(stageProgress.StartNextStage(ProgressStage.ComparingProjectToShadow)).StatusEventHandler;
 
-                db2.RegisterForSchemaComparison(connProps2, options);
+                db2.RegisterForSchemaComparison(dataConnDest, options);
                 databaseProject.SandboxVsShadow = db1.CompareWith(db2, options);
 
                 // Every difference is selected only while the comparison is built, so the built
@@ -259,11 +257,11 @@ namespace RenbeDor.Services
                     databaseProject.Settings.DeployChangesImportObjectTypes,
                     dependencyRuleViolations);
 
-                var baselineDaDPObjectTypes = CompareObjectTypeReader.GetObjectTypesFromList(databaseProject.Settings.DeployChangesImportObjectTypes, DefaultObjectTypes.DeployChanges);
+                var deployChangesObjectTypes = CompareObjectTypeReader.GetObjectTypesFromList(databaseProject.Settings.DeployChangesImportObjectTypes, DefaultObjectTypes.DeployChanges);
                 // Differences where an object's type changed under the same name are added here
                 // with no change target and empty migration log names.
                 foreach (var diff in databaseProject.SandboxVsShadow.Where(diff => diff.Type == DatabaseDifferenceType.DifferentObjectsWithSameIdentifier)) {
-                    var deployOnChangeEnabled = databaseProject.Settings.DeployChangesForProgrammableObjects && baselineDaDPObjectTypes.Contains(diff.ObjectType);
+                    var deployOnChangeEnabled = databaseProject.Settings.DeployChangesForProgrammableObjects && deployChangesObjectTypes.Contains(diff.ObjectType);
                     var isBoundToDependentObjects = DifferenceRuleValidator.IsBoundToDependentObjects(diff, dependencyRuleViolations);
 
                     var pc = PendingSchemaChangeFactory.CreatePendingChange(
