@@ -69,13 +69,13 @@ namespace RenbeDor.Baseline
 
             // CreateBaselineRequiredIfStatement is given a StatementList, so the collected
             // statements are copied out of the temporary batch.
-            var whileInnerStatementList = new StatementList();
+            var baselineRequiredStatementList = new StatementList();
             foreach (TSqlStatement statement in baselineStatementBatch.Statements)
             {
-                whileInnerStatementList.Statements.Add(statement);
+                baselineRequiredStatementList.Statements.Add(statement);
             }
 
-            baselineBatch.Statements.Add(MigrationExpressionFactory.CreateBaselineRequiredIfStatement(whileInnerStatementList));
+            baselineBatch.Statements.Add(MigrationExpressionFactory.CreateBaselineRequiredIfStatement(baselineRequiredStatementList));
 
             return baselineBatch;
         }

@@ -77,14 +77,14 @@ namespace RenbeDor.Migrations
                 {
                     // Error: Discrepancy in lead migration lengths (Ex: 1_DeployOnce.sql vs 00011_DeployOnce.sql)
                     // Log an error if the file prefix (eg. '0001' from '0001_DeployOnce.sql') has a different length than the first migration.
-                    var allNumericallyPrefixedMigrationsAreSameLength = deployOnceMigrations.All(x => x.FilePrefix != null);
+                    var allMigrationsHavePrefix = deployOnceMigrations.All(x => x.FilePrefix != null);
                     // The prefix lengths are only compared when every run-once script has a
                     // numeric prefix and semver ordering is off. The first script's prefix length
                     // is the reference, e.g. "0001" (4) against "00011" (5).
-                    if (allNumericallyPrefixedMigrationsAreSameLength && !databaseProject.Settings.DeployOnceUseSemver)
+                    if (allMigrationsHavePrefix && !databaseProject.Settings.DeployOnceUseSemver)
                     {
-                        var leadMigrCt = deployOnceMigrations.First().FilePrefix.Length;
-                        var inconsistentMigLengths = deployOnceMigrations.Where(x => x.FilePrefix.Length != leadMigrCt).ToList();
+                        var leadPrefixLength = deployOnceMigrations.First().FilePrefix.Length;
+                        var inconsistentMigLengths = deployOnceMigrations.Where(x => x.FilePrefix.Length != leadPrefixLength).ToList();
                         if (inconsistentMigLengths.Count > 0)
                         {
                             logger.LogError($"The length of the numeric prefix for {inconsistentMigLengths.Count} migration script(s) is inconsistent (eg. \"{deployOnceMigrations.First().SubPath}\" vs \"{inconsistentMigLengths.First().SubPath}\"), which could lead to the scripts being executed in an unintended order. Please rename the file(s) to ensure that the prefix is consistent in length.");

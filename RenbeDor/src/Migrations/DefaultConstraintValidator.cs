@@ -18,7 +18,7 @@ namespace RenbeDor.Migrations
         {
             // Only ALTER TABLE ... ADD statements that carry a table definition are kept; both
             // column-level and table-level constraints are read from them below.
-            var alerts = script.Batches
+            var alterTableStatements = script.Batches
                 .SelectMany(c => c.Statements, (c, y) => new {c, y})
                 .Where(a => a.y is AlterTableAddTableElementStatement && ((AlterTableAddTableElementStatement) a.y).Definition != null)
                 .Select(a => a.y as AlterTableAddTableElementStatement)
@@ -27,7 +27,7 @@ namespace RenbeDor.Migrations
 
             // Table-level constraints from ALTER statements. Definitions with no table constraints
             // are dropped before scanning.
-            List<TableProperties> tables = alerts
+            List<TableProperties> tables = alterTableStatements
                 .Where(t => t.Definition.TableConstraints.Count != 0)
                 .Select(t => new TableProperties(t.Definition, t.SchemaObjectName)).ToList();
 
@@ -45,10 +45,10 @@ namespace RenbeDor.Migrations
                 .Select(a => new ConstraintProperties(a.d.DefaultConstraint, a.t.SchemaObjectName, a.d.ColumnIdentifier.Value))
                 .ToList();
 
-            var alterTableBadConstraints = alerts
+            var alterTableBadConstraints = alterTableStatements
                 .SelectMany(y => y.Definition.ColumnDefinitions, (y, d) => new {y, d})
                 .Where(a => a.d.DefaultConstraint != null && a.d.DefaultConstraint.ConstraintIdentifier == null)
-                .Select(a => new ConstraintProperties(a.d.DefaultConstraint, ((AlterTableStatement) a.y).SchemaObjectName, a.d.ColumnIdentifier.Value))
+                .Select(a => new ConstraintProperties(a.d.DefaultConstraint, a.y.SchemaObjectName, a.d.ColumnIdentifier.Value))
                 .ToList();
 
             

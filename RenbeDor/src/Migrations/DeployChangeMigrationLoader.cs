@@ -62,13 +62,13 @@ namespace RenbeDor.Migrations
             // deterministic order for the unlisted migrations.
             sortedDeployChangesMigrations.AddRange(unsortedDeployChangeMigrations.OrderBy(migr => migr.Index));
 
-            var unsortedDeployChangeMigrationsIndex = 1;
+            var deployChangeMigrationPosition = 1;
             // This numbering follows the project's existing migrations. For example, with 10
             // already in the project, the first script here gets Index 11.
-            foreach (var unsortedDeployChangeMigration in sortedDeployChangesMigrations)
+            foreach (var deployChangeMigration in sortedDeployChangesMigrations)
             {
-                unsortedDeployChangeMigration.Index = databaseProject.Migrations.Count + unsortedDeployChangeMigrationsIndex;
-                unsortedDeployChangeMigrationsIndex++;
+                deployChangeMigration.Index = databaseProject.Migrations.Count + deployChangeMigrationPosition;
+                deployChangeMigrationPosition++;
             }
 
             return sortedDeployChangesMigrations;

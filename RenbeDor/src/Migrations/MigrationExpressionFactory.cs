@@ -13,12 +13,12 @@ namespace RenbeDor.Migrations
         /// </summary>
         public static ColumnReferenceExpression CreateColumnReferenceExpression(string columnName)
         {
-            var migrationIdColumn = new ColumnReferenceExpression
+            var columnReference = new ColumnReferenceExpression
                 {
                     MultiPartIdentifier = new MultiPartIdentifier()
                 };
-            migrationIdColumn.MultiPartIdentifier.Identifiers.Add(TSqlStatementFactory.CreateIdentifier(columnName, QuoteType.SquareBracket));
-            return migrationIdColumn;
+            columnReference.MultiPartIdentifier.Identifiers.Add(TSqlStatementFactory.CreateIdentifier(columnName, QuoteType.SquareBracket));
+            return columnReference;
         }
 
         public static IfStatement CreateMigrationNotExecutedIfStatement(MigrationType migrationType, Guid migrationId,
@@ -41,10 +41,10 @@ namespace RenbeDor.Migrations
             string scriptChecksum,
             StatementList thenStatements, string migrationLogSchemaName, string migrationLogTableName)
         {
-            var migrationExecutedIfStatement = new IfStatement();
+            var migrationNotExecutedIfStatement = new IfStatement();
 
             var migrationNotExecutedPredicate = new BooleanNotExpression();
-            migrationExecutedIfStatement.Predicate = migrationNotExecutedPredicate;
+            migrationNotExecutedIfStatement.Predicate = migrationNotExecutedPredicate;
 
             migrationNotExecutedPredicate.Expression = _createMigrationExistsPredicate(migrationType: migrationType, 
                 migrationId: migrationId, 
@@ -53,8 +53,8 @@ namespace RenbeDor.Migrations
                 migrationLogTableName: migrationLogTableName,
                 allowMigrationChanges: false);
 
-            migrationExecutedIfStatement.ThenStatement = GetStatementBlockIfNeeded(thenStatements);
-            return migrationExecutedIfStatement;
+            migrationNotExecutedIfStatement.ThenStatement = GetStatementBlockIfNeeded(thenStatements);
+            return migrationNotExecutedIfStatement;
         }
 
 
@@ -95,13 +95,11 @@ namespace RenbeDor.Migrations
 
             // Produces CAST('<guid>' AS uniqueidentifier) from the default hyphenated 36-character
             // form of Guid.ToString().
-            var migrationId2 = new CastCall
+            return new CastCall
                 {
                     DataType = uniqueidentifierTypeReference,
                     Parameter = TSqlStatementFactory.CreateStringLiteral(migrationId.ToString())
                 };
-
-            return migrationId2;
         }
 
         public static SchemaObjectName CreateCompletedBatchesSchemaObjectName(string migrationLogSchemaName, string migrationLogTableName)
@@ -133,11 +131,11 @@ namespace RenbeDor.Migrations
 
             // True only when @baselineRequired equals 1. That variable must be declared earlier in
             // the same batch, or the script fails to compile.
-            var baselineNotRequiredPredicate = new BooleanComparisonExpression();
-            baselineNotRequiredPredicate.ComparisonType = BooleanComparisonType.Equals;
-            baselineNotRequiredPredicate.FirstExpression = TSqlStatementFactory.CreateVariableReference("@baselineRequired");
-            baselineNotRequiredPredicate.SecondExpression = TSqlStatementFactory.CreateIntegerLiteral(1);
-            baselineIfStatement.Predicate = baselineNotRequiredPredicate;
+            var baselineRequiredPredicate = new BooleanComparisonExpression();
+            baselineRequiredPredicate.ComparisonType = BooleanComparisonType.Equals;
+            baselineRequiredPredicate.FirstExpression = TSqlStatementFactory.CreateVariableReference("@baselineRequired");
+            baselineRequiredPredicate.SecondExpression = TSqlStatementFactory.CreateIntegerLiteral(1);
+            baselineIfStatement.Predicate = baselineRequiredPredicate;
 
             baselineIfStatement.ThenStatement = GetStatementBlockIfNeeded(thenStatements);
 

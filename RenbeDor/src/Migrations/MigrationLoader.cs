@@ -108,19 +108,19 @@ namespace RenbeDor.Migrations
                     migration.Errors = errorList;
 
                     // Step 1: Update Migration IDs
-                    XmlDocument documentElement;
-                    bool newStaticMigrationId;
+                    XmlDocument migrationXmlDocument;
+                    bool usingStaticId;
                     // Without a logger a metadata problem throws MigrationMetadataException; with
                     // one it is logged and null comes back.
-                    var migrationId = _getMigrationXml(migration, result, logger, fixMetadata, out documentElement, out newStaticMigrationId);
+                    var migrationId = _getMigrationXml(migration, result, logger, fixMetadata, out migrationXmlDocument, out usingStaticId);
                     if (!migrationId.HasValue) {
                         // Not proceeding as it's been logged already (by _getMigrationXml)
                         return;
                     }
 
-                    var xmlElement = documentElement.DocumentElement;
+                    var xmlElement = migrationXmlDocument.DocumentElement;
 
-                    migration.UsingStaticId = newStaticMigrationId;
+                    migration.UsingStaticId = usingStaticId;
                     migration.MigrationId = migrationId.Value;
 
                     // Step 2: Updating Condition metadata

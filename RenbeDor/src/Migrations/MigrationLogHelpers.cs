@@ -157,8 +157,7 @@ namespace RenbeDor.Migrations
             // are already materialized, so the dictionary does not depend on the disposed context.
             using (var context = new RenbeDorLinqToMigrationsDataContext(targetConn.ConnectionString)) {
                 IEnumerable<__MigrationLog> appliedMigrations = GetAppliedMigrations(targetConn, databaseProject.Settings, context);
-                var migrationDictionary = appliedMigrations.ToDictionary(o => o.migration_id, o => o.script_checksum);
-                return migrationDictionary;
+                return appliedMigrations.ToDictionary(o => o.migration_id, o => o.script_checksum);
             }
         }
 

@@ -21,15 +21,15 @@ namespace RenbeDor.Migrations
             short flag;
             if (deployed)
             {
-                flag = 1;
+                flag = (short)MigrationDeployState.Deployed;
             }
             else if (markAsImported)
             {
-                flag = 2;
+                flag = (short)MigrationDeployState.Imported;
             }
             else
             {
-                flag = 0;
+                flag = (short)MigrationDeployState.NotDeployed;
             }
 
              // Only the listed dialects get SYSDATETIME; every other dialect falls back to
@@ -85,7 +85,7 @@ namespace RenbeDor.Migrations
                 SearchedWhenClause thenMigrationWasDeployed = new SearchedWhenClause();
                 thenMigrationWasDeployed.WhenExpression = migrationCondition;
                 thenMigrationWasDeployed.ThenExpression = TSqlStatementFactory.CreateIntegerLiteral(flag);
-                migrationNotDeployedCondition.ElseExpression = TSqlStatementFactory.CreateIntegerLiteral(0);
+                migrationNotDeployedCondition.ElseExpression = TSqlStatementFactory.CreateIntegerLiteral((int)MigrationDeployState.NotDeployed);
                 migrationNotDeployedCondition.WhenClauses.Add(thenMigrationWasDeployed);
                 rowValue.ColumnValues.Add(migrationNotDeployedCondition);
             }

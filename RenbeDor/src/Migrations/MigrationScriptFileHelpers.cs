@@ -45,9 +45,9 @@ namespace RenbeDor.Migrations
         {
             var message = encoding.GetBytes(text);
 
-            var hashString = new SHA256Managed();
+            var sha256 = new SHA256Managed();
 
-            var hashValue = hashString.ComputeHash(message);
+            var hashValue = sha256.ComputeHash(message);
             // Upper-case hex without dashes, so a SHA-256 hash always gives 64 characters.
             return BitConverter.ToString(hashValue).Replace("-", String.Empty);
         }
@@ -71,13 +71,13 @@ namespace RenbeDor.Migrations
 
         public static DirectoryInfo GetLastMigrationDir(DirectoryInfo withinMigrDir, bool deployOnceUseSemver, FileInfo excludingFile = null)
         {
-            var lastMigrDir = _getLastMigrationFile(withinMigrDir, excludingFile, deployOnceUseSemver);
-            if (lastMigrDir == null)
+            var lastMigrFile = _getLastMigrationFile(withinMigrDir, excludingFile, deployOnceUseSemver);
+            if (lastMigrFile == null)
             {
                 // With no migrations found, the search root itself is returned.
                 return withinMigrDir;
             }
-            return lastMigrDir.Directory;
+            return lastMigrFile.Directory;
         }
 
         public static IEnumerable<FileInfo> GetScriptsFromDirectory(DirectoryInfo dir)
