@@ -122,13 +122,13 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Components
         {
             m_PageTitle.SetTitle(Resources.AuthLogoutHeaderText);
 
-            string linkText = Resources.AuthLogoutBtnText;            
+            string logoutButtonText = Resources.AuthLogoutBtnText;            
             // The body text names the button by inserting the same resource string.
-            m_BodyText.Text = String.Format(Resources.AuthLogoutBodyTextTemplate, linkText);
+            m_BodyText.Text = String.Format(Resources.AuthLogoutBodyTextTemplate, logoutButtonText);
             m_EmailAddressLbl.Text = Resources.EndUserEmailAddressLabelText;
             // The leading "&" makes the first letter the Alt access key. The labels have
             // UseMnemonic off, so "&" in their text stays literal.
-            m_LogoutBtn.Text = String.Format("&{0}", linkText);
+            m_LogoutBtn.Text = String.Format("&{0}", logoutButtonText);
         }
 
         private void

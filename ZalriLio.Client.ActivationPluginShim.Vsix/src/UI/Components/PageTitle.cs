@@ -17,7 +17,7 @@ namespace ZalriLio.Client.ActivationPluginShim.Vsix.UI.Components
 
 			m_TitleText.TabStop = false;
 			// This is set after InitializeComponent so it replaces the designer font.
-			m_TitleText.Font = HoneycombFonts.GetNormalFont(20f);
+			m_TitleText.Font = HoneycombFonts.GetNormalFont(HoneycombFonts.HeadingOneFontSize);
 		}
 		public void SetIcon(Image icon)
 		{
