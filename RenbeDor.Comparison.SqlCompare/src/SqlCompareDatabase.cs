@@ -151,9 +151,9 @@ namespace RenbeDor.Comparison.SqlCompare
                 yield return SqlCompareConvert.FromObject(function);
             }
 
-            foreach (StoredProcedure storedProcedures in Database.StoredProcedures.Where(storedProcedures => storedProcedures.NativelyCompiled))
+            foreach (StoredProcedure storedProcedure in Database.StoredProcedures.Where(storedProcedure => storedProcedure.NativelyCompiled))
             {
-                yield return SqlCompareConvert.FromObject(storedProcedures);
+                yield return SqlCompareConvert.FromObject(storedProcedure);
             }
         }
 

@@ -22,18 +22,16 @@ namespace ZalriLio.Compare.Report
 		{
 			// Reads in 16 KB blocks until Read returns 0; the stream is read from its current
 			// position and is not disposed here.
-			byte[] array = new byte[16384];
-			byte[] result;
+			byte[] buffer = new byte[16384];
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				int num;
-				while ((num = input.Read(array, 0, array.Length)) > 0)
+				int bytesRead;
+				while ((bytesRead = input.Read(buffer, 0, buffer.Length)) > 0)
 				{
-					memoryStream.Write(array, 0, num);
+					memoryStream.Write(buffer, 0, bytesRead);
 				}
-				result = memoryStream.ToArray();
+				return memoryStream.ToArray();
 			}
-			return result;
 		}
 	}
 
@@ -47,10 +45,10 @@ namespace ZalriLio.Compare.Report
 			IList<CreatedSqlObjectModel> createdObjects = this.GenerateCreatedObjectModels(diffReportXml, this.GetCreatedStaticData(staticDataInfo));
 			IList<DroppedSqlObjectModel> droppedObjects = this.GenerateDroppedObjectModels(diffReportXml, this.GetDroppedStaticData(staticDataInfo));
 			IList<IdenticalSqlObjectModel> identicalObjects = this.GenerateIdenticalObjectModels(diffReportXml, this.GetIdenticalStaticData(staticDataInfo));
-			string obj = Base64ImageEncoder.Encode(imageSource);
+			string productImage = Base64ImageEncoder.Encode(imageSource);
 			// Counts always include identical objects, even when the identical list itself is sent
 			// as null because includeIdenticalObjectsInReport is false.
-			return new SqlComparisonReportModel(reportCreationDate.UtcDateTime, this.GenerateDataSourceModel(diffReportXml, DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Source), this.GenerateDataSourceModel(diffReportXml, DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Target), new ObjectCountsModel(modifiedObjects.Count, createdObjects.Count, droppedObjects.Count, identicalObjects.Count), modifiedObjects, createdObjects, droppedObjects, includeIdenticalObjectsInReport ? identicalObjects : null, this.GenerateWarningModels(warnings), updateSql, productName, obj, helpUrl, feedbackUrl, showIdenticalHelpUrl, hideIdenticalsIfNone, licensingMessage);
+			return new SqlComparisonReportModel(reportCreationDate.UtcDateTime, this.GenerateDataSourceModel(diffReportXml, DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Source), this.GenerateDataSourceModel(diffReportXml, DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Target), new ObjectCountsModel(modifiedObjects.Count, createdObjects.Count, droppedObjects.Count, identicalObjects.Count), modifiedObjects, createdObjects, droppedObjects, includeIdenticalObjectsInReport ? identicalObjects : null, this.GenerateWarningModels(warnings), updateSql, productName, productImage, helpUrl, feedbackUrl, showIdenticalHelpUrl, hideIdenticalsIfNone, licensingMessage);
 		}
 
 		private IEnumerable<ModifiedSqlObjectModel> GetModifiedStaticData(StaticDataInfo staticDataInfo)
@@ -60,7 +58,7 @@ namespace ZalriLio.Compare.Report
 			return from tableName in (from x in staticDataInfo.ModifiedStaticDataTableNames
 			where staticDataInfo.SourceStaticData.ContainsKey(x)
 			select x).Where(new Func<string, bool>(staticDataInfo.TargetStaticData.ContainsKey))
-			select new ModifiedSqlObjectModel("Static data", this.GetObjectInfoFromTableName(tableName), this.GetObjectInfoFromTableName(tableName), GetContent(staticDataInfo.TargetStaticData[tableName]), GetContent(staticDataInfo.SourceStaticData[tableName]));
+			select new ModifiedSqlObjectModel(StaticDataObjectType, this.GetObjectInfoFromTableName(tableName), this.GetObjectInfoFromTableName(tableName), GetContent(staticDataInfo.TargetStaticData[tableName]), GetContent(staticDataInfo.SourceStaticData[tableName]));
 		}
 
 		private SqlObjectInformationModel GetObjectInfoFromTableName(string tableName)
@@ -69,9 +67,9 @@ namespace ZalriLio.Compare.Report
 			SqlObjectInformationModel result;
 			if (match.Success)
 			{
-				string item = match.Groups["owner"].Value.Replace("]]", "]");
-				string item2 = match.Groups["name"].Value.Replace("]]", "]");
-				result = new SqlObjectInformationModel(item, item2);
+				string owner = match.Groups["owner"].Value.Replace("]]", "]");
+				string name = match.Groups["name"].Value.Replace("]]", "]");
+				result = new SqlObjectInformationModel(owner, name);
 			}
 			else
 			{
@@ -86,14 +84,14 @@ namespace ZalriLio.Compare.Report
 		{
 			return from tableName in staticDataInfo.SourceStaticData.Keys
 			where !staticDataInfo.TargetStaticData.ContainsKey(tableName)
-			select new CreatedSqlObjectModel("Static data", GetContent(staticDataInfo.SourceStaticData[tableName]), this.GetObjectInfoFromTableName(tableName));
+			select new CreatedSqlObjectModel(StaticDataObjectType, GetContent(staticDataInfo.SourceStaticData[tableName]), this.GetObjectInfoFromTableName(tableName));
 		}
 
 		private IEnumerable<DroppedSqlObjectModel> GetDroppedStaticData(StaticDataInfo staticDataInfo)
 		{
 			return from tableName in staticDataInfo.TargetStaticData.Keys
 			where !staticDataInfo.SourceStaticData.ContainsKey(tableName)
-			select new DroppedSqlObjectModel("Static data", GetContent(staticDataInfo.TargetStaticData[tableName]), this.GetObjectInfoFromTableName(tableName));
+			select new DroppedSqlObjectModel(StaticDataObjectType, GetContent(staticDataInfo.TargetStaticData[tableName]), this.GetObjectInfoFromTableName(tableName));
 		}
 
 		private IEnumerable<IdenticalSqlObjectModel> GetIdenticalStaticData(StaticDataInfo staticDataInfo)
@@ -104,7 +102,7 @@ namespace ZalriLio.Compare.Report
 			return from table in (from tableName in staticDataInfo.SourceStaticData.Keys
 			where staticDataInfo.TargetStaticData.ContainsKey(tableName)
 			select tableName).Where((string tableName) => !staticDataInfo.ModifiedStaticDataTableNames.Contains(tableName))
-			select new IdenticalSqlObjectModel("Static data", GetContent(staticDataInfo.SourceStaticData[table]), this.GetObjectInfoFromTableName(table));
+			select new IdenticalSqlObjectModel(StaticDataObjectType, GetContent(staticDataInfo.SourceStaticData[table]), this.GetObjectInfoFromTableName(table));
 		}
 
 		/// <summary>
@@ -123,26 +121,26 @@ namespace ZalriLio.Compare.Report
 
 		public DataSourceModel GenerateDataSourceModel(XDocument diffReportXml, DefaultSqlComparisonReportModelGenerator.SourceOrTarget sourceOrTarget)
 		{
-			string requestUri = (sourceOrTarget == DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Source) ? "/comparison/datasources/datasource[@id='1']" : "/comparison/datasources/datasource[@id='2']";
+			string dataSourceXPath = (sourceOrTarget == DefaultSqlComparisonReportModelGenerator.SourceOrTarget.Source) ? "/comparison/datasources/datasource[@id='1']" : "/comparison/datasources/datasource[@id='2']";
 			// Throws NullReferenceException when the datasource element is missing, because
 			// GetAttributeValue and GetElementValue dereference it.
-			XElement xelement = diffReportXml.XPathSelectElement(requestUri);
-			string attributeValue = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(xelement, "type");
-			string elementValue = DefaultSqlComparisonReportModelGenerator.GetElementValue(xelement, "server");
-			string database = DefaultSqlComparisonReportModelGenerator.GetElementValue(xelement, "database");
+			XElement dataSourceElement = diffReportXml.XPathSelectElement(dataSourceXPath);
+			string sourceType = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(dataSourceElement, "type");
+			string server = DefaultSqlComparisonReportModelGenerator.GetElementValue(dataSourceElement, "server");
+			string database = DefaultSqlComparisonReportModelGenerator.GetElementValue(dataSourceElement, "database");
 			// Folder and live sources show only the database value; any other type shows
 			// "server-database", and a missing element becomes an empty part of that string.
-			if (attributeValue == "folder")
+			if (sourceType == "folder")
 			{
 				return new DataSourceModel(DataSourceType.ScriptsFolder, database);
 			}
-			if (attributeValue == "live")
+			if (sourceType == "live")
 			{
 				return new DataSourceModel(DataSourceType.Database, database);
 			}
 			return new DataSourceModel(DataSourceType.Unknown, string.Concat(new string[]
 			{
-				elementValue,
+				server,
 				"-",
 				database
 			}));
@@ -167,40 +165,40 @@ namespace ZalriLio.Compare.Report
 			string objectType = this.GetObjectType(differenceElement);
 			SqlObjectInformationModel atSource = this.GenerateObjectInformationModel(differenceElement.XPathSelectElement("./object[@id='1']"));
 			SqlObjectInformationModel atTarget = this.GenerateObjectInformationModel(differenceElement.XPathSelectElement("./object[@id='2']"));
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			foreach (XElement xelement in differenceElement.XPathSelectElements("./comparisonstrings/line"))
+			List<string> leftLines = new List<string>();
+			List<string> rightLines = new List<string>();
+			foreach (XElement line in differenceElement.XPathSelectElements("./comparisonstrings/line"))
 			{
-				string elementValue = DefaultSqlComparisonReportModelGenerator.GetElementValue(xelement, "left");
-				string elementValue2 = DefaultSqlComparisonReportModelGenerator.GetElementValue(xelement, "right");
+				string left = DefaultSqlComparisonReportModelGenerator.GetElementValue(line, "left");
+				string right = DefaultSqlComparisonReportModelGenerator.GetElementValue(line, "right");
 				// On a "different" line where one side is blank, only the non-blank side is kept,
 				// so the two lists can differ in length; every other line adds to both lists,
 				// keeping them aligned.
-				if (DefaultSqlComparisonReportModelGenerator.GetAttributeValue(xelement, "type") == "different")
+				if (DefaultSqlComparisonReportModelGenerator.GetAttributeValue(line, "type") == "different")
 				{
-					bool flag = string.IsNullOrWhiteSpace(elementValue);
-					bool flag2 = string.IsNullOrWhiteSpace(elementValue2);
-					if (flag && !flag2)
+					bool leftIsBlank = string.IsNullOrWhiteSpace(left);
+					bool rightIsBlank = string.IsNullOrWhiteSpace(right);
+					if (leftIsBlank && !rightIsBlank)
 					{
-						list2.Add(elementValue2);
+						rightLines.Add(right);
 						continue;
 					}
 					else
 					{
-						if (flag2 && !flag)
+						if (rightIsBlank && !leftIsBlank)
 						{
-							list.Add(elementValue);
+							leftLines.Add(left);
 							continue;
 						}
 					}
 				}
-				list.Add(elementValue);
-				list2.Add(elementValue2);
+				leftLines.Add(left);
+				rightLines.Add(right);
 			}
 			// Left lines go to After and right lines to Before, because the ModifiedSqlObjectModel
 			// constructor takes before before after; object 1 is the source and object 2 the
 			// target.
-			return new ModifiedSqlObjectModel(objectType, atSource, atTarget, list2, list);
+			return new ModifiedSqlObjectModel(objectType, atSource, atTarget, rightLines, leftLines);
 		}
 
 		public IList<CreatedSqlObjectModel> GenerateCreatedObjectModels(XDocument diffReportXml, IEnumerable<CreatedSqlObjectModel> created)
@@ -228,11 +226,11 @@ namespace ZalriLio.Compare.Report
 		public DroppedSqlObjectModel GenerateDroppedObjectModel(XElement differenceElement)
 		{
 			string objectType = this.GetObjectType(differenceElement);
-			SqlObjectInformationModel atSource = this.GenerateObjectInformationModel(differenceElement.XPathSelectElement("./object[@id='2']"));
+			SqlObjectInformationModel atTarget = this.GenerateObjectInformationModel(differenceElement.XPathSelectElement("./object[@id='2']"));
 			// Dropped objects exist only at the target, so only the right column is read.
 			List<string> content = (from x in differenceElement.XPathSelectElements("./comparisonstrings/line/right")
 			select x.Value).ToList<string>();
-			return new DroppedSqlObjectModel(objectType, content, atSource);
+			return new DroppedSqlObjectModel(objectType, content, atTarget);
 		}
 
 		public IList<IdenticalSqlObjectModel> GenerateIdenticalObjectModels(XDocument diffReportXml, IEnumerable<IdenticalSqlObjectModel> identical)
@@ -253,11 +251,11 @@ namespace ZalriLio.Compare.Report
 
 		public SqlObjectInformationModel GenerateObjectInformationModel(XElement objectElement)
 		{
-			string attributeValue = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(objectElement, "owner");
+			string owner = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(objectElement, "owner");
 			// Value joins all descendant text, so the object element is expected to hold only the
 			// name as text.
-			string value = objectElement.Value;
-			return new SqlObjectInformationModel(attributeValue, value);
+			string name = objectElement.Value;
+			return new SqlObjectInformationModel(owner, name);
 		}
 
 		private static string GetElementValue(XContainer container, string name)
@@ -284,26 +282,25 @@ namespace ZalriLio.Compare.Report
 
 		private string GetObjectType(XElement differenceElement)
 		{
-			string attributeValue = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(differenceElement, "objecttype");
+			string objectType = DefaultSqlComparisonReportModelGenerator.GetAttributeValue(differenceElement, "objecttype");
 			// A missing or blank objecttype gives a null type; otherwise only the first character
 			// is upper-cased, so "table" becomes "Table".
-			if (string.IsNullOrWhiteSpace(attributeValue))
+			if (string.IsNullOrWhiteSpace(objectType))
 			{
 				return null;
 			}
-			string text = attributeValue;
-			if (text != null)
+			if (objectType != null)
 			{
-				if (text == "storedprocedure")
+				if (objectType == "storedprocedure")
 				{
 					return "Stored procedure";
 				}
-				if (text == "securitypolicy")
+				if (objectType == "securitypolicy")
 				{
 					return "Security policy";
 				}
 			}
-			return char.ToUpperInvariant(attributeValue[0]).ToString() + attributeValue.Substring(1);
+			return char.ToUpperInvariant(objectType[0]).ToString() + objectType.Substring(1);
 		}
 
 		private const string StaticDataObjectType = "Static data";
@@ -314,7 +311,7 @@ namespace ZalriLio.Compare.Report
 		/// Matches "[owner].[name]" where each part may hold "]]" as an escaped "]"; e.g.
 		/// "[dbo].[a]]b]" gives owner "dbo" and name "a]]b", unescaped to "a]b" by the caller.
 		/// </summary>
-		private readonly Regex _tableNameRegex = new Regex(string.Format("^\\[(?<owner>{0})]\\.\\[(?<name>{0})]$", "([^]]|]])*"));
+		private readonly Regex _tableNameRegex = new Regex(string.Format("^\\[(?<owner>{0})]\\.\\[(?<name>{0})]$", EscapedIdentifierPattern));
 
 		public enum SourceOrTarget
 		{
@@ -344,9 +341,9 @@ namespace ZalriLio.Compare.Report
 		/// </summary>
 		public DefaultHtmlReportGenerator() : this(new DefaultSqlComparisonReportModelGenerator(), DefaultHtmlReportGenerator.GetDefaultReportTemplate())
 		{
-			this.HelpUrl = "http://www.toolvendor.example/sqlreleasedocs";
-			this.FeedbackUrl = "http://www.toolvendor.example/support/sqlrelease/uservoice";
-			this.ShowIdenticalHelpUrl = "http://www.toolvendor.example/sqlrelease/identicalobjects";
+			this.HelpUrl = DefaultHelpUrl;
+			this.FeedbackUrl = DefaultFeedbackUrl;
+			this.ShowIdenticalHelpUrl = DefaultShowIdenticalHelpUrl;
 		}
 
 		internal DefaultHtmlReportGenerator(ISqlComparisonReportModelGenerator sqlComparisonReportModelGenerator, string reportTemplate)
@@ -389,38 +386,34 @@ namespace ZalriLio.Compare.Report
 			{
 				throw new ArgumentNullException("imageSource");
 			}
-			string text = this._sqlComparisonReportModelGenerator.GenerateModel(diffReportXml, staticDataInfo, warnings, updateSql, reportCreationDate, includeIdenticalObjectsInReport, productName, imageSource, this.HelpUrl, this.FeedbackUrl, this.ShowIdenticalHelpUrl, this.HideIdenticalsIfNone, this.LicensingMessage).ToJson(false);
+			string modelJson = this._sqlComparisonReportModelGenerator.GenerateModel(diffReportXml, staticDataInfo, warnings, updateSql, reportCreationDate, includeIdenticalObjectsInReport, productName, imageSource, this.HelpUrl, this.FeedbackUrl, this.ShowIdenticalHelpUrl, this.HideIdenticalsIfNone, this.LicensingMessage).ToJson(false);
 			// The model JSON is inserted before the favicon token is replaced, so a "$favicon$"
 			// sequence inside the JSON would also be replaced; EscapeHtml in ToJson only escapes
 			// HTML-significant characters, not '$'.
-			string oldValue = this._reportTemplate.Replace("$diffJsonModel$", text);
+			string reportWithModel = this._reportTemplate.Replace(DiffJsonModelToken, modelJson);
 			string favicon = DefaultHtmlReportGenerator.GetFavicon();
-			return oldValue.Replace("$favicon$", favicon);
+			return reportWithModel.Replace(FaviconModelToken, favicon);
 		}
 
 		private static string GetFavicon()
 		{
-			string result;
 			// GetManifestResourceStream returns null when the resource name is missing, and Encode
 			// would then throw.
 			using (Stream manifestResourceStream = typeof(DefaultHtmlReportGenerator).Assembly.GetManifestResourceStream("Gatebase icon red.ico"))
 			{
-				result = Base64ImageEncoder.Encode(manifestResourceStream);
+				return Base64ImageEncoder.Encode(manifestResourceStream);
 			}
-			return result;
 		}
 
 		private static string GetDefaultReportTemplate()
 		{
-			string result;
 			using (Stream manifestResourceStream = typeof(DefaultHtmlReportGenerator).Assembly.GetManifestResourceStream("index-prod.html"))
 			{
 				using (StreamReader streamReader = new StreamReader(manifestResourceStream, Encoding.UTF8))
 				{
-					result = streamReader.ReadToEnd();
+					return streamReader.ReadToEnd();
 				}
 			}
-			return result;
 		}
 
 		internal const string DefaultHelpUrl = "http://www.toolvendor.example/sqlreleasedocs";

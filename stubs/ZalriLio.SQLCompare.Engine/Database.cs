@@ -127,8 +127,8 @@ namespace ZalriLio.SQLCompare.Engine
 		/// </summary>
 		public Differences CompareWith(Database other, Options options)
 		{
-			var names = CaseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
-			var unmatched = other.m_Objects.GroupBy(Key, names).ToDictionary(g => g.Key, g => g.First(), names);
+			var nameComparer = CaseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
+			var unmatched = other.m_Objects.GroupBy(Key, nameComparer).ToDictionary(g => g.Key, g => g.First(), nameComparer);
 			var differences = new List<Difference>();
 			foreach (var object1 in m_Objects)
 			{
