@@ -174,7 +174,7 @@ namespace ZalriLio.SQLCompare.Engine
 					DifferentSelectTableActions(m_SelectTableActions, m_OriginalProject.m_SelectTableActions))
 					return ProjectChangesEffect.Recompare;
 
-				if (m_DCOptions.SqlOptions != m_OriginalProject.m_DCOptions.SqlOptions)
+				if (m_DCOptions.SqlOptions != m_OriginalProject.m_DCOptions.SqlOptions && m_SCOptions == m_OriginalProject.m_SCOptions)
 					return ProjectChangesEffect.SyncOnly;
 
 				// Options are compared in both directions: first, options turned on that were not
@@ -1180,7 +1180,7 @@ namespace ZalriLio.SQLCompare.Engine
 		public void ClearActions()
 		{
 			// Dirty is set only when there was something to clear, and no event is raised here.
-			Dirty = m_SelectTableActions.Count > 0;
+			Dirty |= m_SelectTableActions.Count > 0;
 			m_SelectTableActions.Clear();
 		}
 

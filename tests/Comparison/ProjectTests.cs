@@ -56,6 +56,24 @@ namespace RenbeDor.Tests.Comparison
             Assert.False(loaded.Dirty);
         }
 
+        // Edits made after a save: a SQL option change together with a schema option that
+        // changes what is compared still needs a recompare, and clearing no actions keeps the
+        // project dirty.
+        [Fact]
+        public void UnsavedEditsAreKeptAndNeedARecompare()
+        {
+            var project = CreateProject();
+            project.SaveToDisk(Path.Combine(_folder, "project.scp"));
+
+            project.DCOptions.SqlOptions = SqlOptions.None;
+            project.ComparisonOptions = project.ComparisonOptions.Except(Options.IgnoreWhiteSpace);
+            Assert.Equal(Project.ProjectChangesEffect.Recompare, project.ChangesEffect);
+
+            project.ClearActions();
+            project.ClearActions();
+            Assert.True(project.Dirty);
+        }
+
         [Fact]
         public void CloneEqualsOriginal()
         {

@@ -40,6 +40,19 @@ namespace RenbeDor.Tests.Core
             }
         }
 
+        // Inline dependencies are turned on before any "{file}" placeholder is written.
+        [Fact]
+        public void VerifyPassesAnInlineDependencyScriptWithoutPlaceholders()
+        {
+            var shop = new CoreTestProject("InlineProject");
+            DatabaseProjectMigrationLoader.LoadMigrationsIntoProject(shop.Project, shop.Log);
+
+            VerifyService.VerifyProjectScripts(shop.Project, new FileInfo[0], shop.Log);
+
+            Assert.Empty(shop.Errors);
+            Assert.NotNull(shop.Project.Migrations.Single().MigrationScript);
+        }
+
         // A caller without a build log checks a few files: the validator logs nothing and throws
         // only for a fault.
         [Fact]

@@ -136,9 +136,7 @@ namespace RenbeDor.Migrations
                     // explicit "True" (in any case) enables inline dependencies.
                     if (migration.InlineDependencies) {
                         string adaptedScriptText;
-                        // Works on rawScriptText, not scriptText, which may be header-only. A
-                        // script without any quoted "{...}" placeholder also returns false here
-                        // and ends the load.
+                        // Works on rawScriptText, not scriptText, which may be header-only.
                         if (!_tryAdaptScriptTextForInlineDependencies(migration, rawScriptText, out adaptedScriptText, logger)) {
                             // Not continuing as it's been logged already (by this function)
                             return;
@@ -272,10 +270,10 @@ namespace RenbeDor.Migrations
             const string pattern = "\"{(.*?)}\"";
             var regex = new Regex(pattern);
             var matchCollection = regex.Matches(scriptText);
-            // With no placeholder the method returns false and logs nothing.
+            // With no placeholder the script text is used unchanged.
             if (matchCollection.Count == 0) {
-                adaptedScriptText = null;
-                return false;
+                adaptedScriptText = scriptText;
+                return true;
             }
 
             // Matches come from the original text; replacements are applied to the running copy.
